@@ -1,0 +1,9 @@
+namespace FennoDor.Core.GameUI
+{
+    /// <summary>
+    /// Empty data type.
+    /// </summary>
+    public class UIData
+    {
+    }
+}
