@@ -40,6 +40,12 @@ public class TranslateService
     private HTTPRequest _currentRequest = null;
     private readonly Queue<Context> _tranlateQueue = new Queue<Context>();
     private float _lastGetTokenTime = -1.0f;
+
+    /// <summary>
+    /// Address of the translation endpoint that requests are sent to.
+    /// </summary>
+    public static string Endpoint = "https://translation.googleapis.com/language/translate/v2";
+
     public void Translate(string orignalText, int startIndex, string language, object data,
         Action<string, object> callback)
     {
@@ -69,7 +75,7 @@ public class TranslateService
         // Example: "Bob: hello" with startIndex 5 sends " hello", and the callback gets "Bob: "
         // plus the translation.
         var text = context.startIndex > 0 ? context.orignalText.Substring(context.startIndex) : context.orignalText;
-        string url = "https://translation.googleapis.com/language/translate/v2?q=" + Uri.EscapeDataString(text) +
+        string url = Endpoint + "?q=" + Uri.EscapeDataString(text) +
             "&target=" + context.language + "&key=YOUR_GOOGLE_API_KEY";
         _currentRequest = new HTTPRequest(new Uri(url));
         _currentRequest.AddHeader("Referer", "http://translate.example"); 

@@ -108,12 +108,12 @@ public class AssetDownloadTask : FennoDor.Core.AssetManagement.TaskBase
 
 
 	/// <summary>
-	/// The error message passed here is always empty. Failure text is recorded by DownloadManager
-	/// under the source URI instead.
+	/// The error message is empty on success and names the final state otherwise. The full
+	/// failure text is recorded by DownloadManager under the source URI.
 	/// </summary>
 	public override void OnTaskFinished()
 	{
-		var errorMessage = string.Empty;
+		var errorMessage = TaskState == FennoDor.Core.AssetManagement.DownloadTaskStates.Succeeded ? string.Empty : TaskState.ToString();
 		if (_taskFinishedEvent != null)
 		{
 			var eventArgs = new TaskEventArgs(_guid, errorMessage);

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using FennoDor.Core.Utils;
-using FennoDor.Core.DownloadSystem;
 using FennoDor.Core.AssetManagement;
 using Newtonsoft.Json;
 using Utils;

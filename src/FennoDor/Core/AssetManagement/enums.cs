@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Sirenix.OdinInspector;
 using UnityEngine;
 
 namespace FennoDor.Core.AssetManagement

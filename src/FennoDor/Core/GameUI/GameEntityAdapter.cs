@@ -6,7 +6,6 @@ using ILRuntime.CLR.Method;
 using ILRuntime.Runtime;
 using ILRuntime.Runtime.Enviorment;
 using ILRuntime.Runtime.Intepreter;
-using ILRuntime.Runtime.Stack;
 using FennoDor.Core.Base;
 
 namespace FennoDor.Core.GameUI

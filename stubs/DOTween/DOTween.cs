@@ -1,0 +1,97 @@
+// Stand-in for DOTween (DG.Tweening): creates tweens and runs them on each engine frame
+// (EngineHost.FrameUpdate) by Time.deltaTime.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    /// <summary>
+    /// Creates, runs and kills tweens.
+    /// </summary>
+    public static class DOTween
+    {
+        private static readonly List<Tween> _running = new List<Tween>();
+        private static readonly Action _frameHandler = OnFrame;
+        private static int _lastFrame;
+
+        /// <summary>Tweens a float from its current value to endValue over duration seconds.</summary>
+        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
+            float from = 0f;
+            return Add(new Tweener(null, duration, () => from = getter(), p => setter(from + (endValue - from) * p)));
+        }
+
+        /// <summary>Creates an empty sequence to which tweens are appended.</summary>
+        public static Sequence Sequence()
+        {
+            return Add(new Sequence());
+        }
+
+        /// <summary>Kills the running tweens with the given target, and sequences holding one.</summary>
+        public static void Kill(object target)
+        {
+            foreach (Tween t in _running)
+            {
+                if (t.HasTarget(target))
+                {
+                    t.killed = true;
+                }
+            }
+        }
+
+        internal static T Add<T>(T tween) where T : Tween
+        {
+            int frame = Time.frameCount;
+            tween.createdFrame = frame;
+            // While tweens run, the handler sees every frame; a jump in the frame count means
+            // EngineHost.Reset dropped it, so the old tweens are dropped too.
+            if (frame < _lastFrame || frame > _lastFrame + 1)
+            {
+                _running.Clear();
+            }
+            _lastFrame = frame;
+            // EngineHost.Reset drops handlers, so attach again (once) whenever a tween starts.
+            EngineHost.FrameUpdate -= _frameHandler;
+            EngineHost.FrameUpdate += _frameHandler;
+            _running.Add(tween);
+            return tween;
+        }
+
+        /// <summary>Takes a tween out of the running list, as when a sequence takes it over.</summary>
+        internal static void Detach(Tween tween)
+        {
+            _running.Remove(tween);
+        }
+
+        private static void OnFrame()
+        {
+            float dt = Time.deltaTime;
+            _lastFrame = Time.frameCount;
+            foreach (Tween t in _running.ToArray())
+            {
+                if (t.killed || t.createdFrame >= Time.frameCount)
+                {
+                    continue;
+                }
+                try
+                {
+                    if (t.Step(dt) >= 0f)
+                    {
+                        t.killed = true;
+                    }
+                }
+                catch (Exception e)
+                {
+                    t.killed = true;
+                    Debug.LogException(e);
+                }
+            }
+            _running.RemoveAll(t => t.killed);
+            if (_running.Count == 0)
+            {
+                EngineHost.FrameUpdate -= _frameHandler;
+            }
+        }
+    }
+}

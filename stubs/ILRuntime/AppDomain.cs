@@ -1,0 +1,160 @@
+// Stand-in for ILRuntime (ILRuntime.Runtime.Enviorment): the script domain. The script assembly is
+// loaded with System.Reflection and run directly instead of being interpreted.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using ILRuntime.CLR.Method;
+using ILRuntime.CLR.TypeSystem;
+using ILRuntime.Runtime.Intepreter;
+
+namespace ILRuntime.Runtime.Enviorment
+{
+    /// <summary>
+    /// Loads a script assembly, creates its objects and calls their methods.
+    /// </summary>
+    public class AppDomain
+    {
+        const BindingFlags AnyInstance = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        Assembly _scripts;
+        readonly Dictionary<Type, CrossBindingAdaptor> _adaptors = new Dictionary<Type, CrossBindingAdaptor>();
+
+        /// <summary>The type handle for System.Object.</summary>
+        public IType ObjectType => GetType(typeof(object));
+
+        /// <summary>
+        /// Loads the script assembly from the stream's bytes. The symbol arguments are ignored.
+        /// </summary>
+        public void LoadAssembly(Stream stream, Stream pdb, object symbolReaderProvider)
+        {
+            using (var ms = new MemoryStream())
+            {
+                stream.CopyTo(ms);
+                _scripts = Assembly.Load(ms.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Creates an object of the named script type with the given constructor arguments; null
+        /// when the type is unknown.
+        /// </summary>
+        public ILTypeInstance Instantiate(string typeName, object[] args = null)
+        {
+            Type type = _scripts?.GetType(typeName);
+            if (type == null)
+            {
+                return null;
+            }
+            try
+            {
+                object obj = Activator.CreateInstance(type, AnyInstance, null, args, null);
+                return new ILTypeInstance(new ILType(type), obj);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Creates an object of the named script type as a T: through the adaptor registered for a
+        /// CLR base type or interface of it, else the object itself when it is a T, else default.
+        /// </summary>
+        public T Instantiate<T>(string typeName, object[] args = null)
+        {
+            ILTypeInstance instance = Instantiate(typeName, args);
+            if (instance == null)
+            {
+                return default(T);
+            }
+            CrossBindingAdaptor adaptor = FindAdaptor(instance.Type.ReflectionType);
+            if (adaptor != null)
+            {
+                return (T)adaptor.CreateCLRInstance(this, instance);
+            }
+            return instance.Instance is T t ? t : default(T);
+        }
+
+        /// <summary>
+        /// Calls the method on the script instance (or plain object; static when null) and returns
+        /// its result. A null p means no arguments.
+        /// </summary>
+        public object Invoke(IMethod method, object instance, params object[] p)
+        {
+            MethodInfo info = method is ILMethod il ? il.Method : ((CLRMethod)method).Method;
+            object target = instance is ILTypeInstance ilInstance ? ilInstance.Instance : instance;
+            try
+            {
+                return info.Invoke(target, p ?? Array.Empty<object>());
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Calls the method found by name and argument count on the named script type (or its script
+        /// base types); null when the type or method is not found.
+        /// </summary>
+        public object Invoke(string typeName, string methodName, object instance, params object[] p)
+        {
+            Type type = _scripts?.GetType(typeName);
+            IMethod method = type == null ? null : new ILType(type).GetMethod(methodName, p == null ? 0 : p.Length);
+            return method == null ? null : Invoke(method, instance, p);
+        }
+
+        /// <summary>Gives the type handle for a script type (ILType) or a CLR type (CLRType).</summary>
+        public IType GetType(Type type)
+        {
+            if (type.Assembly == _scripts)
+            {
+                return new ILType(type);
+            }
+            return new CLRType(type);
+        }
+
+        /// <summary>Registers the adaptor under its BaseCLRType and each of its BaseCLRTypes.</summary>
+        public void RegisterCrossBindingAdaptor(CrossBindingAdaptor adaptor)
+        {
+            if (adaptor.BaseCLRType != null)
+            {
+                _adaptors[adaptor.BaseCLRType] = adaptor;
+            }
+            if (adaptor.BaseCLRTypes != null)
+            {
+                foreach (Type t in adaptor.BaseCLRTypes)
+                {
+                    _adaptors[t] = adaptor;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Finds the adaptor for the nearest CLR base type of the script type, else for a CLR
+        /// interface it implements; null when none is registered.
+        /// </summary>
+        CrossBindingAdaptor FindAdaptor(Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                if (t.Assembly != _scripts && _adaptors.TryGetValue(t, out CrossBindingAdaptor adaptor))
+                {
+                    return adaptor;
+                }
+            }
+            foreach (Type i in type.GetInterfaces())
+            {
+                if (i.Assembly != _scripts && _adaptors.TryGetValue(i, out CrossBindingAdaptor adaptor))
+                {
+                    return adaptor;
+                }
+            }
+            return null;
+        }
+    }
+}

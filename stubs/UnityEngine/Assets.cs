@@ -1,0 +1,217 @@
+// Stand-in for the Unity engine (UnityEngine): assets. A bundle file here is a zip archive whose
+// entries are the assets, named by asset name; Resources are files under dataPath/Resources.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace UnityEngine
+{
+    /// <summary>A raw file asset: its bytes and its UTF-8 text.</summary>
+    public class TextAsset : Object
+    {
+        private readonly byte[] _bytes;
+
+        internal TextAsset(string name, byte[] bytes)
+        {
+            this.name = name;
+            _bytes = bytes;
+        }
+
+        /// <summary>The file's bytes.</summary>
+        public byte[] bytes => _bytes;
+
+        /// <summary>The file's text (UTF-8, byte order mark skipped).</summary>
+        public string text => Decode(_bytes);
+
+        /// <summary>Decodes UTF-8, honouring a byte order mark.</summary>
+        internal static string Decode(byte[] data)
+        {
+            if (data == null)
+            {
+                return null;
+            }
+
+            using (var reader = new StreamReader(new MemoryStream(data), Encoding.UTF8, true))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+
+    /// <summary>The manifest asset of a bundle set (the entry named "AssetBundleManifest").</summary>
+    public class AssetBundleManifest : Object
+    {
+    }
+
+    /// <summary>An image's size.</summary>
+    public class Texture2D : Object
+    {
+        /// <summary>Creates a texture of that size.</summary>
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>Width in pixels.</summary>
+        public int width { get; }
+
+        /// <summary>Height in pixels.</summary>
+        public int height { get; }
+    }
+
+    /// <summary>A rectangle of a texture shown by UI images.</summary>
+    public class Sprite : Object
+    {
+        /// <summary>The texture the sprite comes from.</summary>
+        public Texture2D texture { get; private set; }
+
+        /// <summary>The sprite's rectangle in the texture.</summary>
+        public Rect rect { get; private set; }
+
+        /// <summary>Creates a sprite from a rectangle of a texture.</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
+            new Sprite { texture = texture, rect = rect, name = texture.name };
+    }
+
+    /// <summary>An archive of assets loaded from a file.</summary>
+    public class AssetBundle : Object
+    {
+        private const string ManifestName = "AssetBundleManifest";
+        private readonly Dictionary<string, byte[]> _entries;
+        private readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        private AssetBundle(string name, Dictionary<string, byte[]> entries)
+        {
+            this.name = name;
+            _entries = entries;
+        }
+
+        /// <summary>Opens a bundle file; null (with an error logged) when it is missing or not a bundle.</summary>
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path))
+            {
+                Debug.LogError("Unable to open archive file: " + path);
+                return null;
+            }
+
+            var entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+            try
+            {
+                using (var zip = ZipFile.OpenRead(path))
+                {
+                    foreach (var entry in zip.Entries)
+                    {
+                        using (var stream = entry.Open())
+                        using (var memory = new MemoryStream())
+                        {
+                            stream.CopyTo(memory);
+                            entries[entry.FullName] = memory.ToArray();
+                        }
+                    }
+                }
+            }
+            catch (InvalidDataException)
+            {
+                Debug.LogError("Failed to read data for the AssetBundle: " + path);
+                return null;
+            }
+
+            return new AssetBundle(Path.GetFileName(path), entries);
+        }
+
+        /// <summary>The asset of that name as T (TextAsset for plain entries), or null.</summary>
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            if (_loaded.TryGetValue(name, out var loaded) && loaded != null)
+            {
+                return loaded as T;
+            }
+
+            if (!_entries.TryGetValue(name, out var data))
+            {
+                return null;
+            }
+
+            Object asset = null;
+            if (string.Equals(name, ManifestName, StringComparison.OrdinalIgnoreCase))
+            {
+                asset = new AssetBundleManifest { name = ManifestName };
+            }
+            else if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
+            {
+                asset = new TextAsset(Path.GetFileNameWithoutExtension(name), data);
+            }
+
+            if (asset != null)
+            {
+                _loaded[name] = asset;
+            }
+
+            return asset as T;
+        }
+
+        /// <summary>Starts loading an asset; the request is done from the next frame on.</summary>
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
+        {
+            return new AssetBundleRequest(LoadAsset<T>(name));
+        }
+
+        /// <summary>Releases the bundle, destroying the assets loaded from it if asked.</summary>
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects)
+            {
+                foreach (var asset in _loaded.Values)
+                {
+                    Destroy(asset);
+                }
+            }
+
+            _loaded.Clear();
+            _destroyed = true;
+        }
+    }
+
+    /// <summary>An asset load from a bundle in progress.</summary>
+    public class AssetBundleRequest : AsyncOperation
+    {
+        private readonly int _startFrame = Time.frameCount;
+        private readonly Object _asset;
+
+        internal AssetBundleRequest(Object asset) => _asset = asset;
+
+        /// <summary>The loaded asset (null if the bundle has no such asset of that type).</summary>
+        public Object asset => _asset;
+
+        /// <summary>True from the frame after the request was made.</summary>
+        public override bool isDone => Time.frameCount > _startFrame;
+    }
+
+    /// <summary>Assets stored under Application.dataPath/Resources.</summary>
+    public static class Resources
+    {
+        /// <summary>Reads Resources/path.* as a TextAsset; null if there is no such file.</summary>
+        public static T Load<T>(string path) where T : Object
+        {
+            var fullPath = Path.Combine(Application.dataPath, "Resources", path);
+            var folder = Path.GetDirectoryName(fullPath);
+            var fileName = Path.GetFileName(fullPath);
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(folder))
+            {
+                return null;
+            }
+
+            var matches = Directory.GetFiles(folder, fileName + ".*");
+            return matches.Length == 0 ? null : new TextAsset(fileName, File.ReadAllBytes(matches[0])) as T;
+        }
+
+        /// <summary>Frees an asset's data; the stand-in holds nothing beyond the object, so nothing happens.</summary>
+        public static void UnloadAsset(Object assetToUnload)
+        {
+        }
+    }
+}
