@@ -183,10 +183,12 @@ namespace FennoDor.Core.Unit
         /// <param name="aniName"></param>
         protected void PlayAndPause(string aniName, Action onComplete)
         {
-            // Replaces any handler for aniName. When an event for it arrives, the controller is
-            // paused and its track time is saved for PauseTrackTime.
+            // Replaces any handler for aniName. When it completes, the controller is paused and
+            // its track time is saved for PauseTrackTime.
             RegisterAnimationEvent(aniName, eventName =>
             {
+                if (eventName != CompleteEventString)
+                    return;
                 PauseEvent();
                 onComplete.SafeInvoke();
             });

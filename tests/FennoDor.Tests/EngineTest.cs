@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using FennoDor.Core.AssetManagement;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FennoDor.Tests
+{
+    /// <summary>
+    /// The host's part shared by the tests: a fresh engine and empty persistent, streaming and data
+    /// folders for each test (PlatformUtility keeps the first persistent path it reads, so the
+    /// folders stay the same for the whole run).
+    /// </summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected static readonly string Root = Path.Combine(Path.GetTempPath(), "fennodor-tests-" + Environment.ProcessId);
+        protected static readonly string Persistent = Path.Combine(Root, "persistent");
+        protected static readonly string Streaming = Path.Combine(Root, "streaming");
+        protected static readonly string Data = Path.Combine(Root, "data");
+
+        /// <summary>
+        /// The example's sample assets: "server" for the asset server, "streaming" for the
+        /// streaming assets.
+        /// </summary>
+        protected static readonly string SampleAssets = Path.Combine(AppContext.BaseDirectory, "assets");
+
+        protected EngineTest()
+        {
+            EngineHost.Reset();
+            foreach (var folder in new[] { Persistent, Streaming, Data })
+            {
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+                Directory.CreateDirectory(folder);
+            }
+
+            Application.persistentDataPath = Persistent;
+            Application.streamingAssetsPath = Streaming;
+            Application.dataPath = Data;
+            Application.systemLanguage = SystemLanguage.English;
+            PlayerPrefs.DeleteAll();
+        }
+
+        public virtual void Dispose()
+        {
+            DownloadManager.Uninit();
+            EngineHost.Reset();
+        }
+
+        /// <summary>
+        /// Runs the action and gives what it wrote to the console.
+        /// </summary>
+        protected static string CaptureConsole(Action action)
+        {
+            var console = Console.Out;
+            var writer = new StringWriter();
+            Console.SetOut(writer);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            return writer.ToString();
+        }
+
+        /// <summary>
+        /// Writes a bundle file of the engine stand-in: a zip archive, one text entry per asset.
+        /// </summary>
+        protected static void WriteBundle(string path, params (string AssetName, byte[] Bytes)[] assets)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            {
+                foreach (var asset in assets)
+                {
+                    using (var stream = zip.CreateEntry(asset.AssetName).Open())
+                        stream.Write(asset.Bytes, 0, asset.Bytes.Length);
+                }
+            }
+        }
+    }
+}
