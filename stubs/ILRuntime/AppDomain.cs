@@ -84,7 +84,7 @@ namespace ILRuntime.Runtime.Enviorment
         /// </summary>
         public object Invoke(IMethod method, object instance, params object[] p)
         {
-            MethodInfo info = method is ILMethod il ? il.Method : ((CLRMethod)method).Method;
+            MethodInfo info = ((ReflectedMethod)method).Method;
             object target = instance is ILTypeInstance ilInstance ? ilInstance.Instance : instance;
             try
             {

@@ -17,12 +17,12 @@ namespace ILRuntime.CLR.Method
     }
 
     /// <summary>
-    /// A method declared by a type of the loaded script assembly.
+    /// A method handle over a reflected method.
     /// </summary>
-    public class ILMethod : IMethod
+    public abstract class ReflectedMethod : IMethod
     {
-        /// <summary>Wraps a method declared in the script assembly.</summary>
-        public ILMethod(MethodInfo method)
+        /// <summary>Wraps a reflected method.</summary>
+        protected ReflectedMethod(MethodInfo method)
         {
             Method = method;
         }
@@ -44,29 +44,24 @@ namespace ILRuntime.CLR.Method
     }
 
     /// <summary>
+    /// A method declared by a type of the loaded script assembly.
+    /// </summary>
+    public class ILMethod : ReflectedMethod
+    {
+        /// <summary>Wraps a method declared in the script assembly.</summary>
+        public ILMethod(MethodInfo method) : base(method)
+        {
+        }
+    }
+
+    /// <summary>
     /// A method declared by a CLR type outside the script assembly.
     /// </summary>
-    public class CLRMethod : IMethod
+    public class CLRMethod : ReflectedMethod
     {
         /// <summary>Wraps a CLR method.</summary>
-        public CLRMethod(MethodInfo method)
+        public CLRMethod(MethodInfo method) : base(method)
         {
-            Method = method;
-        }
-
-        /// <summary>The reflected method.</summary>
-        public MethodInfo Method { get; }
-
-        /// <summary>The method's name as compiled.</summary>
-        public string Name => Method.Name;
-
-        /// <summary>The number of parameters the method takes.</summary>
-        public int ParameterCount => Method.GetParameters().Length;
-
-        /// <summary>Gives the method's signature.</summary>
-        public override string ToString()
-        {
-            return Method.ToString();
         }
     }
 }
