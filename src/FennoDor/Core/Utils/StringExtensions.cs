@@ -7,7 +7,7 @@ namespace FennoDor.Core.Utils {
         /// <summary>
         /// Accepts '-' or ':' as separators, with optional braces.
         /// </summary>
-        private static readonly Regex GUIDPattern = new Regex("^\\{?[a-fA-F0-9]{8}(-|:)[a-fA-F0-9]{4}(-|:)[a-fA-F0-9]{4}(-|:)[a-fA-F0-9]{12}\\}?$");
+        private static readonly Regex GUIDPattern = new Regex("^\\{?[a-fA-F0-9]{8}(-|:)[a-fA-F0-9]{4}(-|:)[a-fA-F0-9]{4}(-|:)[a-fA-F0-9]{4}(-|:)[a-fA-F0-9]{12}\\}?$");
 
         public const string EmptyGUID = "00000000-0000-0000-0000-000000000000";
 

@@ -1,0 +1,145 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text;
+using FennoDor.Core.AssetManagement;
+using FennoDor.Core.Utils;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace FennoDor.Tests
+{
+    /// <summary>
+    /// Job 3: AssetBundleManager loads bundles from the folder the UpdateManager names for each,
+    /// and RemoteAssetBundleLoader downloads a bundle for it.
+    /// </summary>
+    public class AssetBundlesTests : EngineTest
+    {
+        private static readonly string AssetFolder = Path.Combine(Persistent, "assets", "other");
+        private static readonly string ServerFolder = Path.Combine(Root, "bundles-server");
+
+        public AssetBundlesTests()
+        {
+            // The saved definition is newer than the streaming one and is kept: "shared" has the
+            // same hash in both, "changed" another hash, "remote" is only saved.
+            WriteDefinition(Path.Combine(Streaming, "master_definition.json"), new DateTime(2026, 1, 1), ("shared", "s1"), ("changed", "c1"));
+            WriteDefinition(Path.Combine(AssetFolder, "saved_master_definition.json"), new DateTime(2026, 6, 1), ("shared", "s1"), ("changed", "c2"), ("remote", "r1"));
+            WriteBundle(Path.Combine(Streaming, "other"), ("AssetBundleManifest", new byte[1]));
+            WriteBundle(Path.Combine(Streaming, "shared"), ("greeting", Encoding.UTF8.GetBytes("shared")));
+            WriteBundle(Path.Combine(Streaming, "changed"), ("greeting", Encoding.UTF8.GetBytes("old")));
+            WriteBundle(Path.Combine(AssetFolder, "changed"), ("greeting", Encoding.UTF8.GetBytes("new")));
+        }
+
+        [Fact]
+        public void LoadsSyncAndAsyncFromTheFolderTheUpdateManagerNamesAndLoadsTheManifest()
+        {
+            var manager = LoadManager(out _);
+
+            Assert.Equal("shared", manager.LoadAssetSync<TextAsset>("shared", "greeting").text);
+            var load = manager.LoadAssetAsync<TextAsset>("changed", "greeting");
+            var manifest = manager.LoadManifest();
+            Assert.True(EngineHost.RunUntil(() => load.IsDone() && manifest.IsDone(), 5f));
+            Assert.Equal("new", load.GetAsset().text);
+            Assert.NotNull(manager.AssetBundleManifestInstance);
+        }
+
+        [Fact]
+        public void RemoteLoaderDownloadsABundleThatThenLoadsAndReportsAFailedOne()
+        {
+            var remoteFolder = Path.Combine(ServerFolder, "other", "0001");
+            if (Directory.Exists(ServerFolder))
+                Directory.Delete(ServerFolder, true);
+            WriteBundle(Path.Combine(remoteFolder, "remote"), ("greeting", Encoding.UTF8.GetBytes("remote")));
+            var manager = LoadManager(out _);
+            Assert.Null(manager.LoadAssetBundleSync("remote"));
+            using (var server = new StaticFileServer(ServerFolder))
+            {
+                server.Start();
+                PlatformUtility.Init(server.Url, "0001");
+                DownloadManager.Init();
+                EngineHost.FrameUpdate += DownloadManager.GetInstance().PumpDownloader;
+
+                var loader = new RemoteAssetBundleLoader("remote");
+                var missing = new RemoteAssetBundleLoader("absent");
+                bool? loaded = null, failed = null;
+                loader.OnCompleted = ok => loaded = ok;
+                missing.OnCompleted = ok => failed = ok;
+                loader.Start();
+                missing.Start();
+                Assert.True(EngineHost.RunUntil(() => loaded.HasValue && failed.HasValue, 20f));
+
+                Assert.True(loaded);
+                Assert.Equal("remote", loader.GetBundle().LoadAsset<TextAsset>("greeting").text);
+                Assert.True(manager.TryGetLoadedAssetBundle("remote", out _, out var error));
+                Assert.Null(error);
+                Assert.False(failed);
+                Assert.NotNull(missing.ErrorMessage);
+                Assert.False(File.Exists(Path.Combine(AssetFolder, "absent")));
+            }
+        }
+
+        [Fact]
+        public void UnknownBundlesAreReadFromStreamingAndAMissingOneGivesNullWithItsError()
+        {
+            var manager = LoadManager(out var updateManager);
+            Assert.Equal(Streaming, updateManager.GetAssetRootPath("unknown"));
+
+            var load = manager.LoadAssetAsync<TextAsset>("remote", "greeting");
+            EngineHost.RunFrames(2);
+
+            Assert.True(load.IsDone());
+            Assert.Null(load.GetAsset());
+            Assert.False(manager.TryGetLoadedAssetBundle("remote", out _, out var error));
+            Assert.Contains(Path.Combine(AssetFolder, "remote"), error);
+        }
+
+        [Fact]
+        public void AnUnloadedBundleIsForgottenAndLoadedAfresh()
+        {
+            var manager = LoadManager(out _);
+            var first = manager.LoadAssetBundleSync("shared");
+            var asset = first.AssetBundle.LoadAsset<TextAsset>("greeting");
+
+            manager.UnloadAssetBundle("shared", true);
+
+            Assert.True(asset == null);
+            Assert.False(manager.TryGetLoadedAssetBundle("shared", out _, out _));
+            var second = manager.LoadAssetBundleSync("shared");
+            Assert.NotSame(first, second);
+            Assert.Equal("shared", second.AssetBundle.LoadAsset<TextAsset>("greeting").text);
+        }
+
+        private static AssetBundleManager LoadManager(out UpdateManager updateManager)
+        {
+            var loaded = false;
+            updateManager = new UpdateManager("3");
+            CoroutineUtility.UtilityStartCoroutine(Then(updateManager.LoadSavedMasterDefinition(), () => loaded = true));
+            Assert.True(EngineHost.RunUntil(() => loaded, 5f));
+            AssetBundleManager.GetInstance().SetUpdateManager(updateManager);
+            return AssetBundleManager.GetInstance();
+        }
+
+        private static IEnumerator Then(IEnumerator routine, Action done)
+        {
+            yield return routine;
+            done();
+        }
+
+        private static void WriteDefinition(string path, DateTime timeStamp, params (string Name, string Hash)[] entries)
+        {
+            var definition = new MasterDefinitionModel { Version = 3, TimeStamp = timeStamp };
+            foreach (var entry in entries)
+            {
+                definition.DataEntryDict[entry.Name] = new RemoteDataEntry
+                {
+                    EntryName = entry.Name, LocalSubFolder = "", RemoteSubFolder = "", DataHash = entry.Hash,
+                    TimeStamp = timeStamp, DataType = AssetDataTypes.AssetBundle, IsRemote = entry.Name == "remote"
+                };
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            AssetDataModel.SerializeDataToFile(definition, path);
+        }
+    }
+}

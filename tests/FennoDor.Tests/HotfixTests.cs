@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Linq;
+using FennoDor.Core.AssetManagement;
+using FennoDor.Core.GameUI;
+using FennoDor.ILScript;
+using ILRuntime.Runtime.Enviorment;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace FennoDor.Tests
+{
+    /// <summary>
+    /// Job 5: the launcher loads the tests' hot-fix assembly from the "ilscripts" bundle with its
+    /// adaptors; ScriptAdaptor and ScriptManager.GetInstance run its classes.
+    /// </summary>
+    public class HotfixTests : EngineTest
+    {
+        private static readonly string ServerFolder = Path.Combine(Root, "hotfix-server");
+
+        public HotfixTests()
+        {
+            var remoteFolder = Path.Combine(ServerFolder, "other", "0001");
+            if (Directory.Exists(ServerFolder))
+                Directory.Delete(ServerFolder, true);
+            Directory.CreateDirectory(remoteFolder);
+            var definition = new MasterDefinitionModel { Version = 3, TimeStamp = new DateTime(2026, 1, 1) };
+            foreach (var folder in new[] { Streaming, remoteFolder })
+            {
+                AssetDataModel.SerializeDataToFile(definition, Path.Combine(folder, "master_definition.json"));
+                WriteBundle(Path.Combine(folder, "other"), ("AssetBundleManifest", new byte[1]));
+            }
+        }
+
+        [Fact]
+        public void LauncherLoadsScriptsThatScriptAdaptorRunsThroughTheLifecycle()
+        {
+            WriteScriptBundle();
+            Launch();
+            var hero = new GameObject("Hero");
+            hero.SetActive(false);
+            hero.AddComponent<ScriptAdaptor>().ScriptName = "Hotfix.Lifecycle";
+
+            var log = CaptureConsole(() =>
+            {
+                hero.SetActive(true);
+                EngineHost.RunFrame();
+                UnityEngine.Object.Destroy(hero);
+            });
+
+            var lines = log.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[Hotfix]"));
+            Assert.Equal(new[] { "[Hotfix] Awake Hero", "[Hotfix] OnEnable", "[Hotfix] Start", "[Hotfix] OnDisable", "[Hotfix] OnDestroy" }, lines);
+        }
+
+        [Fact]
+        public void UiScriptIsReachedThroughItsAdaptorAndFallsBackToTheBase()
+        {
+            WriteScriptBundle();
+            Launch();
+            var panel = new GameObject("Panel");
+            panel.SetActive(false);
+
+            var popup = ScriptManager.GetInstance<UIPopupBase>("Hotfix.Popup");
+
+            Assert.IsAssignableFrom<CrossBindingAdaptorType>(popup);
+            Assert.Equal(UIComponentType.Popup, popup.Type);
+            var log = CaptureConsole(() =>
+            {
+                Assert.True(popup.Init(panel));
+                popup.Show("data");
+            });
+            Assert.Contains("[Hotfix] Refresh", log);
+            Assert.True(panel.activeSelf);
+            Assert.Equal("data", popup.Data);
+            popup.Hide();
+            Assert.False(panel.activeSelf);
+        }
+
+        [Fact]
+        public void WithoutTheScriptBundleTheLauncherGoesOnAndAdaptorsStayIdle()
+        {
+            var log = CaptureConsole(Launch);
+            Assert.Contains("Error: script not loaded", log);
+            Assert.Null(ScriptManager.LoadScript("Hotfix.Lifecycle"));
+
+            var hero = new GameObject("Hero");
+            hero.SetActive(false);
+            hero.AddComponent<ScriptAdaptor>().ScriptName = "Hotfix.Lifecycle";
+            log = CaptureConsole(() =>
+            {
+                hero.SetActive(true);
+                EngineHost.RunFrame();
+                UnityEngine.Object.Destroy(hero);
+            });
+
+            Assert.Contains("cant instance the script", log);
+            Assert.DoesNotContain("[Hotfix]", log);
+            Assert.DoesNotContain("Error", log);
+        }
+
+        private static void WriteScriptBundle()
+        {
+            var dll = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "hotfixProject.dll"));
+            WriteBundle(Path.Combine(Streaming, "ilscripts"), ("hotfixProject.dll", dll));
+        }
+
+        private static void Launch()
+        {
+            using (var server = new StaticFileServer(ServerFolder))
+            {
+                server.Start();
+                var launcher = new GameObject("Launcher").AddComponent<GameLauncher>();
+                launcher.AssetServerUrl = server.Url;
+                launcher.AssetVersion = "0001";
+                Assert.True(EngineHost.RunUntil(() => launcher.IsFinished || launcher.IsFailed, 30f));
+                Assert.True(launcher.IsFinished);
+            }
+        }
+    }
+}
