@@ -17,7 +17,6 @@ namespace FennoDor.Tests
     public class AssetBundlesTests : EngineTest
     {
         private static readonly string AssetFolder = Path.Combine(Persistent, "assets", "other");
-        private static readonly string ServerFolder = Path.Combine(Root, "bundles-server");
 
         public AssetBundlesTests()
         {
@@ -47,10 +46,7 @@ namespace FennoDor.Tests
         [Fact]
         public void RemoteLoaderDownloadsABundleThatThenLoadsAndReportsAFailedOne()
         {
-            var remoteFolder = Path.Combine(ServerFolder, "other", "0001");
-            if (Directory.Exists(ServerFolder))
-                Directory.Delete(ServerFolder, true);
-            WriteBundle(Path.Combine(remoteFolder, "remote"), ("greeting", Encoding.UTF8.GetBytes("remote")));
+            WriteBundle(Path.Combine(RemoteFolder, "remote"), ("greeting", Encoding.UTF8.GetBytes("remote")));
             var manager = LoadManager(out _);
             Assert.Null(manager.LoadAssetBundleSync("remote"));
             using (var server = new StaticFileServer(ServerFolder))

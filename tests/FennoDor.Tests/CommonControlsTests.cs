@@ -20,13 +20,8 @@ namespace FennoDor.Tests
     /// </summary>
     public class CommonControlsTests : EngineTest
     {
-        private static readonly string ImageFolder = Path.Combine(Root, "images");
-
         public CommonControlsTests()
         {
-            if (Directory.Exists(ImageFolder))
-                Directory.Delete(ImageFolder, true);
-            Directory.CreateDirectory(ImageFolder);
             RemoteImage.ClearCache();
         }
 
@@ -118,10 +113,10 @@ namespace FennoDor.Tests
         [Fact]
         public void RemoteImageLoadsAPngIntoASpriteAndASecondLoadComesFromTheCache()
         {
-            File.WriteAllBytes(Path.Combine(ImageFolder, "face.png"), Png(3, 2));
+            File.WriteAllBytes(Path.Combine(ServerFolder, "face.png"), Png(3, 2));
             Sprite sprite;
             string formatter;
-            using (var server = new StaticFileServer(ImageFolder))
+            using (var server = new StaticFileServer(ServerFolder))
             {
                 server.Start();
                 formatter = server.Url + "/{0}";
@@ -144,7 +139,7 @@ namespace FennoDor.Tests
         [Fact]
         public void FailedLoadIsLoggedAndNotCachedSoTheNextLoadTriesAgain()
         {
-            using (var server = new StaticFileServer(ImageFolder))
+            using (var server = new StaticFileServer(ServerFolder))
             {
                 server.Start();
                 var image = NewImage(server.Url + "/{0}");
@@ -164,7 +159,7 @@ namespace FennoDor.Tests
                 Assert.Contains("404", writer.ToString());
                 Assert.Null(image.GetComponent<Image>().sprite);
 
-                File.WriteAllBytes(Path.Combine(ImageFolder, "late.png"), Png(1, 1));
+                File.WriteAllBytes(Path.Combine(ServerFolder, "late.png"), Png(1, 1));
                 image.LoadImage("late.png");
                 Assert.True(EngineHost.RunUntil(() => image.GetComponent<Image>().sprite != null));
             }

@@ -15,13 +15,8 @@ namespace FennoDor.Tests
     /// </summary>
     public class DownloadsTests : EngineTest
     {
-        private static readonly string ServerFolder = Path.Combine(Root, "downloads-server");
-
         public DownloadsTests()
         {
-            if (Directory.Exists(ServerFolder))
-                Directory.Delete(ServerFolder, true);
-            Directory.CreateDirectory(ServerFolder);
             File.WriteAllText(Path.Combine(ServerFolder, "a.txt"), "alpha");
             File.WriteAllText(Path.Combine(ServerFolder, "b.txt"), "beta");
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using FennoDor.Core.AssetManagement;
+using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,13 @@ namespace FennoDor.Tests
         protected static readonly string Data = Path.Combine(Root, "data");
 
         /// <summary>
+        /// The folder the tests' stand-in servers serve; "other/0001" under it is what the
+        /// launcher reads as the remote assets.
+        /// </summary>
+        protected static readonly string ServerFolder = Path.Combine(Root, "server");
+        protected static readonly string RemoteFolder = Path.Combine(ServerFolder, "other", "0001");
+
+        /// <summary>
         /// The example's sample assets: "server" for the asset server, "streaming" for the
         /// streaming assets.
         /// </summary>
@@ -30,7 +38,7 @@ namespace FennoDor.Tests
         protected EngineTest()
         {
             EngineHost.Reset();
-            foreach (var folder in new[] { Persistent, Streaming, Data })
+            foreach (var folder in new[] { Persistent, Streaming, Data, ServerFolder })
             {
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
@@ -48,6 +56,23 @@ namespace FennoDor.Tests
         {
             DownloadManager.Uninit();
             EngineHost.Reset();
+        }
+
+        /// <summary>
+        /// Runs the game's launcher against the asset server stand-in over ServerFolder until it
+        /// has finished or failed.
+        /// </summary>
+        protected static GameLauncher Launch()
+        {
+            using (var server = new StaticFileServer(ServerFolder))
+            {
+                server.Start();
+                var launcher = new GameObject("Launcher").AddComponent<GameLauncher>();
+                launcher.AssetServerUrl = server.Url;
+                launcher.AssetVersion = "0001";
+                EngineHost.RunUntil(() => launcher.IsFinished || launcher.IsFailed, 30f);
+                return launcher;
+            }
         }
 
         /// <summary>

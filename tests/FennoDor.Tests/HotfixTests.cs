@@ -17,16 +17,11 @@ namespace FennoDor.Tests
     /// </summary>
     public class HotfixTests : EngineTest
     {
-        private static readonly string ServerFolder = Path.Combine(Root, "hotfix-server");
-
         public HotfixTests()
         {
-            var remoteFolder = Path.Combine(ServerFolder, "other", "0001");
-            if (Directory.Exists(ServerFolder))
-                Directory.Delete(ServerFolder, true);
-            Directory.CreateDirectory(remoteFolder);
+            Directory.CreateDirectory(RemoteFolder);
             var definition = new MasterDefinitionModel { Version = 3, TimeStamp = new DateTime(2026, 1, 1) };
-            foreach (var folder in new[] { Streaming, remoteFolder })
+            foreach (var folder in new[] { Streaming, RemoteFolder })
             {
                 AssetDataModel.SerializeDataToFile(definition, Path.Combine(folder, "master_definition.json"));
                 WriteBundle(Path.Combine(folder, "other"), ("AssetBundleManifest", new byte[1]));
@@ -37,7 +32,7 @@ namespace FennoDor.Tests
         public void LauncherLoadsScriptsThatScriptAdaptorRunsThroughTheLifecycle()
         {
             WriteScriptBundle();
-            Launch();
+            Assert.True(Launch().IsFinished);
             var hero = new GameObject("Hero");
             hero.SetActive(false);
             hero.AddComponent<ScriptAdaptor>().ScriptName = "Hotfix.Lifecycle";
@@ -57,7 +52,7 @@ namespace FennoDor.Tests
         public void UiScriptIsReachedThroughItsAdaptorAndFallsBackToTheBase()
         {
             WriteScriptBundle();
-            Launch();
+            Assert.True(Launch().IsFinished);
             var panel = new GameObject("Panel");
             panel.SetActive(false);
 
@@ -80,7 +75,9 @@ namespace FennoDor.Tests
         [Fact]
         public void WithoutTheScriptBundleTheLauncherGoesOnAndAdaptorsStayIdle()
         {
-            var log = CaptureConsole(Launch);
+            GameLauncher launcher = null;
+            var log = CaptureConsole(() => launcher = Launch());
+            Assert.True(launcher.IsFinished);
             Assert.Contains("Error: script not loaded", log);
             Assert.Null(ScriptManager.LoadScript("Hotfix.Lifecycle"));
 
@@ -105,17 +102,5 @@ namespace FennoDor.Tests
             WriteBundle(Path.Combine(Streaming, "ilscripts"), ("hotfixProject.dll", dll));
         }
 
-        private static void Launch()
-        {
-            using (var server = new StaticFileServer(ServerFolder))
-            {
-                server.Start();
-                var launcher = new GameObject("Launcher").AddComponent<GameLauncher>();
-                launcher.AssetServerUrl = server.Url;
-                launcher.AssetVersion = "0001";
-                Assert.True(EngineHost.RunUntil(() => launcher.IsFinished || launcher.IsFailed, 30f));
-                Assert.True(launcher.IsFinished);
-            }
-        }
     }
 }

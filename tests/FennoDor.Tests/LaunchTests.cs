@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using FennoDor.Core.AssetManagement;
-using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -13,14 +12,10 @@ namespace FennoDor.Tests
     /// </summary>
     public class LaunchTests : EngineTest
     {
-        private static readonly string ServerFolder = Path.Combine(Root, "server");
-        private static readonly string RemoteFolder = Path.Combine(ServerFolder, "other", "0001");
         private static readonly string AssetFolder = Path.Combine(Persistent, "assets", "other");
 
         public LaunchTests()
         {
-            if (Directory.Exists(ServerFolder))
-                Directory.Delete(ServerFolder, true);
             Directory.CreateDirectory(RemoteFolder);
             WriteBundle(Path.Combine(Streaming, "other"), ("AssetBundleManifest", new byte[1]));
             WriteBundle(Path.Combine(RemoteFolder, "other"), ("AssetBundleManifest", new byte[1]));
@@ -74,19 +69,6 @@ namespace FennoDor.Tests
 
             Assert.True(launcher.IsFailed);
             Assert.Equal(Language.GetContent("app_config_download_failed"), launcher.StateText);
-        }
-
-        private static GameLauncher Launch()
-        {
-            using (var server = new StaticFileServer(ServerFolder))
-            {
-                server.Start();
-                var launcher = new GameObject("Launcher").AddComponent<GameLauncher>();
-                launcher.AssetServerUrl = server.Url;
-                launcher.AssetVersion = "0001";
-                EngineHost.RunUntil(() => launcher.IsFinished || launcher.IsFailed, 30f);
-                return launcher;
-            }
         }
 
         private static string BundleText(string path)
