@@ -13,32 +13,10 @@ namespace Stubs.Servers
     /// Answers GET ?q=TEXT&amp;target=LANG with {"data":{"translations":[{"translatedText":"LANG:TEXT"}]}},
     /// and a request without q with 400.
     /// </summary>
-    public sealed class TranslationServer : IDisposable
+    public sealed class TranslationServer : LocalServer
     {
-        private readonly LocalListener _listener;
-
-        /// <summary>Creates the server; Start makes it listen.</summary>
-        public TranslationServer()
-        {
-            _listener = new LocalListener(Handle);
-        }
-
-        /// <summary>The base address, "http://127.0.0.1:PORT" with no trailing slash.</summary>
-        public string Url => _listener.Url;
-
-        /// <summary>Starts serving.</summary>
-        public void Start()
-        {
-            _listener.Start();
-        }
-
-        /// <summary>Stops serving.</summary>
-        public void Dispose()
-        {
-            _listener.Dispose();
-        }
-
-        private static void Handle(HttpListenerContext context)
+        /// <summary>Answers a translation request.</summary>
+        protected override void Handle(HttpListenerContext context)
         {
             string raw = context.Request.RawUrl;
             int mark = raw.IndexOf('?');
@@ -46,11 +24,11 @@ namespace Stubs.Servers
             string q = query["q"];
             if (q == null)
             {
-                LocalListener.Answer(context, 400, Encoding.UTF8.GetBytes("missing q"), "text/plain");
+                Answer(context, 400, Encoding.UTF8.GetBytes("missing q"), "text/plain");
                 return;
             }
             var answer = new { data = new { translations = new[] { new { translatedText = query["target"] + ":" + q } } } };
-            LocalListener.Answer(context, 200, JsonSerializer.SerializeToUtf8Bytes(answer), "application/json; charset=utf-8");
+            Answer(context, 200, JsonSerializer.SerializeToUtf8Bytes(answer), "application/json; charset=utf-8");
         }
     }
 }

@@ -1,4 +1,4 @@
-// Shared by the stand-in servers: an HTTP listener on 127.0.0.1 at a free port that serves each
+// Shared by the stand-in servers: an HTTP server on 127.0.0.1 at a free port that serves each
 // request on the thread pool.
 using System;
 using System.Net;
@@ -8,20 +8,14 @@ using System.Threading.Tasks;
 namespace Stubs.Servers
 {
     /// <summary>
-    /// Listens on a free local port and hands each request to a handler.
+    /// Listens on a free local port and hands each request to Handle.
     /// </summary>
-    internal sealed class LocalListener : IDisposable
+    public abstract class LocalServer : IDisposable
     {
-        private readonly Action<HttpListenerContext> _handler;
         private HttpListener _listener;
 
         /// <summary>The base address, "http://127.0.0.1:PORT" with no trailing slash.</summary>
         public string Url { get; private set; }
-
-        public LocalListener(Action<HttpListenerContext> handler)
-        {
-            _handler = handler;
-        }
 
         /// <summary>Picks a free port and starts answering requests.</summary>
         public void Start()
@@ -58,7 +52,7 @@ namespace Stubs.Servers
         {
             try
             {
-                _handler(context);
+                Handle(context);
             }
             catch (Exception)
             {
@@ -76,8 +70,11 @@ namespace Stubs.Servers
             _listener?.Close();
         }
 
+        /// <summary>Answers one request.</summary>
+        protected abstract void Handle(HttpListenerContext context);
+
         /// <summary>Writes the status code and body to the response.</summary>
-        public static void Answer(HttpListenerContext context, int status, byte[] body, string contentType)
+        protected static void Answer(HttpListenerContext context, int status, byte[] body, string contentType)
         {
             context.Response.StatusCode = status;
             context.Response.ContentType = contentType;
