@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): creates tweens and runs them on each engine frame
-// (EngineHost.FrameUpdate) by Time.deltaTime.
+// (EngineHost's package update) by Time.deltaTime.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,8 +12,12 @@ namespace DG.Tweening
     public static class DOTween
     {
         private static readonly List<Tween> _running = new List<Tween>();
-        private static readonly Action _frameHandler = OnFrame;
-        private static int _lastFrame;
+
+        static DOTween()
+        {
+            EngineHost.PackageUpdate += OnFrame;
+            EngineHost.Resetting += _running.Clear;
+        }
 
         /// <summary>Tweens a float from its current value to endValue over duration seconds.</summary>
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
@@ -42,18 +46,7 @@ namespace DG.Tweening
 
         internal static T Add<T>(T tween) where T : Tween
         {
-            int frame = Time.frameCount;
-            tween.createdFrame = frame;
-            // While tweens run, the handler sees every frame; a jump in the frame count means
-            // EngineHost.Reset dropped it, so the old tweens are dropped too.
-            if (frame < _lastFrame || frame > _lastFrame + 1)
-            {
-                _running.Clear();
-            }
-            _lastFrame = frame;
-            // EngineHost.Reset drops handlers, so attach again (once) whenever a tween starts.
-            EngineHost.FrameUpdate -= _frameHandler;
-            EngineHost.FrameUpdate += _frameHandler;
+            tween.createdFrame = Time.frameCount;
             _running.Add(tween);
             return tween;
         }
@@ -67,7 +60,6 @@ namespace DG.Tweening
         private static void OnFrame()
         {
             float dt = Time.deltaTime;
-            _lastFrame = Time.frameCount;
             foreach (Tween t in _running.ToArray())
             {
                 if (t.killed || t.createdFrame >= Time.frameCount)
@@ -88,10 +80,6 @@ namespace DG.Tweening
                 }
             }
             _running.RemoveAll(t => t.killed);
-            if (_running.Count == 0)
-            {
-                EngineHost.FrameUpdate -= _frameHandler;
-            }
         }
     }
 }

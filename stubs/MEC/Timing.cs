@@ -1,5 +1,5 @@
 // Stand-in for More Effective Coroutines (MEC): routines of IEnumerator<float> stepped once per
-// engine frame (EngineHost.FrameUpdate).
+// engine frame (EngineHost's package update).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,10 +36,14 @@ namespace MEC
         }
 
         private static readonly List<Routine> _running = new List<Routine>();
-        private static readonly Action _frameHandler = OnFrame;
         private static AsyncOperation _pendingWait;
         private static int _lastId;
-        private static int _lastFrame;
+
+        static Timing()
+        {
+            EngineHost.PackageUpdate += OnFrame;
+            EngineHost.Resetting += _running.Clear;
+        }
 
         /// <summary>Starts a routine, running its first step at once.</summary>
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
@@ -49,17 +53,6 @@ namespace MEC
             {
                 return new CoroutineHandle(routine.Id);
             }
-            // While routines run, the handler sees every frame; a jump in the frame count means
-            // EngineHost.Reset dropped it, so the old routines are dropped too.
-            int frame = Time.frameCount;
-            if (frame < _lastFrame || frame > _lastFrame + 1)
-            {
-                _running.Clear();
-            }
-            _lastFrame = frame;
-            // EngineHost.Reset drops handlers, so attach again (once) whenever a routine starts.
-            EngineHost.FrameUpdate -= _frameHandler;
-            EngineHost.FrameUpdate += _frameHandler;
             _running.Add(routine);
             return new CoroutineHandle(routine.Id);
         }
@@ -104,7 +97,6 @@ namespace MEC
 
         private static void OnFrame()
         {
-            _lastFrame = Time.frameCount;
             foreach (Routine routine in _running.ToArray())
             {
                 if (!_running.Contains(routine) || routine.SteppedFrame >= Time.frameCount
@@ -116,10 +108,6 @@ namespace MEC
                 {
                     _running.Remove(routine);
                 }
-            }
-            if (_running.Count == 0)
-            {
-                EngineHost.FrameUpdate -= _frameHandler;
             }
         }
     }

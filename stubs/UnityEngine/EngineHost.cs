@@ -14,12 +14,21 @@ namespace UnityEngine
         /// <summary>Game seconds per frame.</summary>
         public static float FrameDeltaTime = 1f / 60f;
 
-        /// <summary>Raised once per frame after Update, for package stand-ins (tweens, coroutine runners).</summary>
+        /// <summary>Raised once per frame after Update, for the host's own per-frame work.</summary>
         public static event Action FrameUpdate;
 
         /// <summary>
+        /// The package stand-ins' own per-frame work (tweens, coroutine runners), run just before
+        /// FrameUpdate and, unlike it, kept across Reset.
+        /// </summary>
+        internal static event Action PackageUpdate;
+
+        /// <summary>Raised by Reset, so the package stand-ins drop what they were running.</summary>
+        internal static event Action Resetting;
+
+        /// <summary>
         /// One frame: advance Time, run posted actions, Start pending components, Update, raise
-        /// FrameUpdate, resume coroutines.
+        /// the package stand-ins' update and FrameUpdate, resume coroutines.
         /// </summary>
         public static void RunFrame()
         {
@@ -52,6 +61,11 @@ namespace UnityEngine
                 }
 
                 behaviour.EngineUpdate();
+            }
+
+            foreach (var handler in PackageUpdate?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                Guard((Action)handler);
             }
 
             foreach (var handler in FrameUpdate?.GetInvocationList() ?? Array.Empty<Delegate>())
@@ -122,6 +136,7 @@ namespace UnityEngine
 
             CoroutineScheduler.Clear();
             FrameUpdate = null;
+            Resetting?.Invoke();
             Time.Reset();
         }
 
