@@ -24,7 +24,8 @@ namespace FennoDor.Tests
             // same hash in both, "changed" another hash, "remote" is only saved.
             WriteDefinition(Path.Combine(Streaming, "master_definition.json"), new DateTime(2026, 1, 1), ("shared", "s1"), ("changed", "c1"));
             WriteDefinition(Path.Combine(AssetFolder, "saved_master_definition.json"), new DateTime(2026, 6, 1), ("shared", "s1"), ("changed", "c2"), ("remote", "r1"));
-            WriteBundle(Path.Combine(Streaming, "other"), ("AssetBundleManifest", new byte[1]));
+            WriteBundle(Path.Combine(Streaming, "other"), ("AssetBundleManifest", new byte[1]), ("build", Encoding.UTF8.GetBytes("bundled")));
+            WriteBundle(Path.Combine(AssetFolder, "other"), ("AssetBundleManifest", new byte[1]), ("build", Encoding.UTF8.GetBytes("downloaded")));
             WriteBundle(Path.Combine(Streaming, "shared"), ("greeting", Encoding.UTF8.GetBytes("shared")));
             WriteBundle(Path.Combine(Streaming, "changed"), ("greeting", Encoding.UTF8.GetBytes("old")));
             WriteBundle(Path.Combine(AssetFolder, "changed"), ("greeting", Encoding.UTF8.GetBytes("new")));
@@ -41,6 +42,16 @@ namespace FennoDor.Tests
             Assert.True(EngineHost.RunUntil(() => load.IsDone() && manifest.IsDone(), 5f));
             Assert.Equal("new", load.GetAsset().text);
             Assert.NotNull(manager.AssetBundleManifestInstance);
+        }
+
+        [Fact]
+        public void TheManifestIsTheOneTheUpdateDownloadedNotTheBundledCopy()
+        {
+            var manager = LoadManager(out _);
+
+            Assert.True(EngineHost.RunUntil(manager.LoadManifest().IsDone, 5f));
+            Assert.True(manager.TryGetLoadedAssetBundle("other", out var manifest, out _));
+            Assert.Equal("downloaded", manifest.AssetBundle.LoadAsset<TextAsset>("build").text);
         }
 
         [Fact]

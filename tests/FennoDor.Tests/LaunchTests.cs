@@ -42,6 +42,29 @@ namespace FennoDor.Tests
         }
 
         [Fact]
+        public void AnAssetInASubFolderIsDownloadedIntoIt()
+        {
+            WriteBundle(Path.Combine(RemoteFolder, "ui", "menu"), ("greeting", Encoding.UTF8.GetBytes("menu")));
+            WriteDefinition(Path.Combine(RemoteFolder, "master_definition.json"), 3, new DateTime(2026, 6, 1), ("sample", "a1"), ("extra", "e1"), ("ui/menu", "m1"));
+
+            Assert.True(Launch().IsFinished);
+            Assert.Equal("menu", BundleText(Path.Combine(AssetFolder, "ui", "menu")));
+        }
+
+        [Fact]
+        public void AListedAssetTheServerLacksFailsTheLaunchAndKeepsTheSavedDefinition()
+        {
+            WriteDefinition(Path.Combine(RemoteFolder, "master_definition.json"), 3, new DateTime(2026, 6, 1), ("sample", "b2"), ("extra", "e1"), ("absent", "x1"));
+
+            var launcher = Launch();
+
+            Assert.True(launcher.IsFailed);
+            Assert.Equal(Language.GetContent("app_config_download_failed"), launcher.StateText);
+            var saved = AssetDataModel.DeserializeFromFile<MasterDefinitionModel>(Path.Combine(AssetFolder, "saved_master_definition.json"));
+            Assert.Equal("a1", saved.DataEntryDict["sample"].DataHash);
+        }
+
+        [Fact]
         public void DefinitionOfAnotherVersionRaisesMustUpdateNewVersion()
         {
             WriteDefinition(Path.Combine(RemoteFolder, "master_definition.json"), 4, new DateTime(2026, 6, 1), ("sample", "b2"));
@@ -86,7 +109,7 @@ namespace FennoDor.Tests
             {
                 definition.DataEntryDict[entry.Name] = new RemoteDataEntry
                 {
-                    EntryName = entry.Name, LocalSubFolder = "", RemoteSubFolder = "", DataHash = entry.Hash,
+                    EntryName = Path.GetFileName(entry.Name), LocalSubFolder = Path.GetDirectoryName(entry.Name), RemoteSubFolder = Path.GetDirectoryName(entry.Name), DataHash = entry.Hash,
                     TimeStamp = entry.Hash == "e1" ? new DateTime(2026, 1, 1) : timeStamp, SizeInBytes = 100, DataType = AssetDataTypes.AssetBundle
                 };
             }

@@ -36,16 +36,24 @@ namespace FennoDor.Core.AssetManagement
         }
 
         /// <summary>
-        /// Loads the bundle from "root/name", or gives the one already loaded. A missing file
-        /// logs an error, is remembered as the bundle's error and gives null.
+        /// Loads the bundle from "root/name", with the root that the update manager names for it,
+        /// or gives the one already loaded; null when it is missing.
         /// </summary>
         public LoadedAssetBundle LoadAssetBundleSync(string assetBundleName)
+        {
+            return LoadAssetBundleFromFile(assetBundleName, Path.Combine(_updateManager.GetAssetRootPath(assetBundleName), assetBundleName));
+        }
+
+        /// <summary>
+        /// Loads the bundle from the file and keeps it under its name, or gives the one already
+        /// loaded. A missing file logs an error, is remembered as the bundle's error and gives null.
+        /// </summary>
+        private LoadedAssetBundle LoadAssetBundleFromFile(string assetBundleName, string bundlePath)
         {
             LoadedAssetBundle loadedAssetBundle;
             if (_loadedAssetBundles.TryGetValue(assetBundleName, out loadedAssetBundle))
                 return loadedAssetBundle;
 
-            var bundlePath = Path.Combine(_updateManager.GetAssetRootPath(assetBundleName), assetBundleName);
             var assetBundle = File.Exists(bundlePath) ? AssetBundle.LoadFromFile(bundlePath) : null;
             if (assetBundle == null)
             {
@@ -91,12 +99,12 @@ namespace FennoDor.Core.AssetManagement
         }
 
         /// <summary>
-        /// Loads the platform's manifest bundle and starts the load that sets
-        /// AssetBundleManifestInstance.
+        /// Loads the platform's manifest bundle from where the update puts it (the downloaded or
+        /// copied one) and starts the load that sets AssetBundleManifestInstance.
         /// </summary>
         public AssetBundleLoadManifestOperation LoadManifest()
         {
-            LoadAssetBundleSync(PlatformUtility.PlatformName);
+            LoadAssetBundleFromFile(PlatformUtility.PlatformName, PlatformUtility.GetFullManifestLocalURI());
             var operation = new AssetBundleLoadManifestOperation(PlatformUtility.PlatformName, ManifestAssetName);
             _inProgressOperations.Add(operation);
             return operation;

@@ -700,6 +700,7 @@ namespace FennoDor.Core.AssetManagement
                 return;
             }
 
+            Directory.CreateDirectory(Path.GetDirectoryName(targetURI));
             var taskToDownload = new AssetDownloadTask(remoteURI, targetURI, isThreaded, sizeInByte);
             taskToDownload.TaskFinishedEvent += OnDownloadTaskCompleted;
             // 添加已下载任务
@@ -759,6 +760,7 @@ namespace FennoDor.Core.AssetManagement
                 else if (args is AssetDownloadTask.TaskEventArgs errorTaskEventArgs)
                 {
                     Debug.LogError("[UpdateManager] Failed to download asset. Error = |" + errorTaskEventArgs.Guid + "|" + errorTaskEventArgs.ErrorMessage);
+                    ErrorNeedRestart.SafeInvoke();
                 }
             }
         }
