@@ -1,5 +1,8 @@
 // Stand-in for ILRuntime (ILRuntime.Runtime.Enviorment): the script domain. The script assembly is
-// loaded with System.Reflection and run directly instead of being interpreted.
+// loaded with System.Reflection and run directly instead of being interpreted. In ILRuntime a
+// script object and the adaptor the game holds for it are one object; here they are two, so each
+// call into the script copies the fields of the CLR classes both derive from (GameEntity's
+// GameObject, UIComponent's Data, ...) from the adaptor to the script, and back when it returns.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,19 +76,27 @@ namespace ILRuntime.Runtime.Enviorment
             CrossBindingAdaptor adaptor = FindAdaptor(instance.Type.ReflectionType);
             if (adaptor != null)
             {
-                return (T)adaptor.CreateCLRInstance(this, instance);
+                instance.CLRInstance = adaptor.CreateCLRInstance(this, instance);
+                return (T)instance.CLRInstance;
             }
             return instance.Instance is T t ? t : default(T);
         }
 
         /// <summary>
         /// Calls the method on the script instance (or plain object; static when null) and returns
-        /// its result. A null p means no arguments.
+        /// its result. A null p means no arguments. For a script instance held through an adaptor,
+        /// the outermost call takes the adaptor's shared fields in and hands them back.
         /// </summary>
         public object Invoke(IMethod method, object instance, params object[] p)
         {
             MethodInfo info = ((ReflectedMethod)method).Method;
-            object target = instance is ILTypeInstance ilInstance ? ilInstance.Instance : instance;
+            ILTypeInstance ilInstance = instance as ILTypeInstance;
+            object target = ilInstance != null ? ilInstance.Instance : instance;
+            object adaptor = ilInstance?.CLRInstance;
+            if (adaptor != null && ilInstance.CallDepth++ == 0)
+            {
+                CopySharedFields(adaptor, target);
+            }
             try
             {
                 return info.Invoke(target, p ?? Array.Empty<object>());
@@ -94,6 +105,31 @@ namespace ILRuntime.Runtime.Enviorment
             {
                 ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 throw;
+            }
+            finally
+            {
+                if (adaptor != null && --ilInstance.CallDepth == 0)
+                {
+                    CopySharedFields(target, adaptor);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies the instance fields declared by each class that both objects derive from.
+        /// </summary>
+        static void CopySharedFields(object from, object to)
+        {
+            for (Type t = from.GetType(); t != null; t = t.BaseType)
+            {
+                if (!t.IsInstanceOfType(to))
+                {
+                    continue;
+                }
+                foreach (FieldInfo field in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
+                {
+                    field.SetValue(to, field.GetValue(from));
+                }
             }
         }
 

@@ -22,6 +22,12 @@ namespace ILRuntime.Runtime.Intepreter
         /// <summary>The wrapped script object.</summary>
         public object Instance { get; }
 
+        /// <summary>The adaptor object the game holds for this instance, or null.</summary>
+        internal object CLRInstance { get; set; }
+
+        /// <summary>How many calls into the script object are running.</summary>
+        internal int CallDepth { get; set; }
+
         /// <summary>Gives the wrapped object's ToString().</summary>
         public override string ToString()
         {

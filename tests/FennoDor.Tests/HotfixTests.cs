@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using FennoDor.Core.AssetManagement;
+using FennoDor.Core.Base;
 using FennoDor.Core.GameUI;
 using FennoDor.ILScript;
 using ILRuntime.Runtime.Enviorment;
@@ -70,6 +71,36 @@ namespace FennoDor.Tests
             Assert.Equal("data", popup.Data);
             popup.Hide();
             Assert.False(panel.activeSelf);
+        }
+
+        [Fact]
+        public void AnEntityScriptsBaseInitSetsTheObjectOnWhatTheGameHolds()
+        {
+            WriteScriptBundle();
+            Assert.True(Launch().IsFinished);
+            var go = new GameObject("Hero");
+
+            var hero = ScriptManager.GetInstance<GameEntity>("Hotfix.HeroEntity");
+
+            Assert.Contains("[Hotfix] Hero Hero", CaptureConsole(() => Assert.True(hero.Init(go))));
+            Assert.Same(go, hero.GameObject);
+        }
+
+        [Fact]
+        public void APanelScriptSeesTheViewThatTheGameHandedToItsAdaptor()
+        {
+            WriteScriptBundle();
+            Assert.True(Launch().IsFinished);
+            var panel = ScriptManager.GetInstance<UIPanelBase>("Hotfix.ScorePanel");
+
+            var log = CaptureConsole(() =>
+            {
+                Assert.True(panel.Init(new GameObject("Score")));
+                panel.Show(42);
+            });
+
+            Assert.Contains("[Hotfix] OnInit Score", log);
+            Assert.Contains("[Hotfix] Score 42 on Score", log);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using FennoDor.Core.Base;
 using FennoDor.Core.GameUI;
 using UnityEngine;
 
@@ -49,6 +50,34 @@ namespace Hotfix
         public override void Refresh()
         {
             Debug.Log("[Hotfix] Refresh");
+        }
+    }
+
+    /// <summary>
+    /// An entity script whose Init logs the object and then hands it to GameEntity.Init.
+    /// </summary>
+    public class HeroEntity : GameEntity
+    {
+        public override bool Init(GameObject go)
+        {
+            Debug.Log("[Hotfix] Hero " + go.name);
+            return base.Init(go);
+        }
+    }
+
+    /// <summary>
+    /// A panel script that reads its view when it is set up and on every refresh.
+    /// </summary>
+    public class ScorePanel : UIPanelBase
+    {
+        protected override void OnInit()
+        {
+            Debug.Log("[Hotfix] OnInit " + GameView.name);
+        }
+
+        public override void Refresh()
+        {
+            Debug.Log("[Hotfix] Score " + Data + " on " + GameView.name);
         }
     }
 }
