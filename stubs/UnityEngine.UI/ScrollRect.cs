@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.UI): ScrollRect, a viewport that moves its content.
-// There is no dragging: the content moves through normalizedPosition or its own position.
+// The content moves through normalizedPosition, its own position, or the drags handed to the
+// ScrollRect (OnBeginDrag, OnDrag, OnEndDrag), which move it by the pointer's delta.
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -10,6 +12,7 @@ namespace UnityEngine.UI
     {
         private RectTransform _content;
         private Vector3 _checkedPosition;
+        private bool _dragging;
 
         /// <summary>The moving content.</summary>
         public RectTransform content
@@ -47,6 +50,30 @@ namespace UnityEngine.UI
                 float dy = Offset(1, value.y);
                 _content.position = _content.position + new Vector3(dx, dy, 0f);
             }
+        }
+
+        /// <summary>Starts a drag: from now until OnEndDrag the content follows the pointer.</summary>
+        public void OnBeginDrag(PointerEventData eventData)
+        {
+            _dragging = true;
+        }
+
+        /// <summary>During a drag, moves the content by the pointer's delta along the axes that horizontal and vertical allow.</summary>
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (!_dragging)
+            {
+                return;
+            }
+
+            var delta = eventData.delta;
+            _content.position = _content.position + new Vector3(horizontal ? delta.x : 0f, vertical ? delta.y : 0f, 0f);
+        }
+
+        /// <summary>Ends the drag; the content stays where it was dragged.</summary>
+        public void OnEndDrag(PointerEventData eventData)
+        {
+            _dragging = false;
         }
 
         /// <summary>Raises onValueChanged when the content's position changed since the last check.</summary>

@@ -1,10 +1,16 @@
 // Stand-in for the Unity engine (UnityEngine): assets. A bundle file here is a zip archive whose
 // entries are the assets, named by asset name; Resources are files under dataPath/Resources.
+// A prefab is such a file or entry named *.prefab, a JSON text naming the GameObject, its
+// components by full type name and its children, each child in the same form (no field values):
+//   {"name": "Hero", "components": ["Game.HeroUnit"], "children": [{"name": "Body", "components": ["UnityEngine.Animator"]}]}
+// Loaded as a GameObject it is a template outside the scene (no Awake, Start or Update) that
+// Object.Instantiate clones into the scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -123,7 +129,7 @@ namespace UnityEngine
             return new AssetBundle(Path.GetFileName(path), entries);
         }
 
-        /// <summary>The asset of that name as T (TextAsset for plain entries), or null.</summary>
+        /// <summary>The asset of that name as T (a GameObject template for *.prefab entries, TextAsset for plain ones), or null.</summary>
         public T LoadAsset<T>(string name) where T : Object
         {
             if (_loaded.TryGetValue(name, out var loaded) && loaded != null)
@@ -140,6 +146,10 @@ namespace UnityEngine
             if (string.Equals(name, ManifestName, StringComparison.OrdinalIgnoreCase))
             {
                 asset = new AssetBundleManifest { name = ManifestName };
+            }
+            else if (Prefab.Fits<T>(name))
+            {
+                asset = Prefab.Build(TextAsset.Decode(data));
             }
             else if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
             {
@@ -194,10 +204,15 @@ namespace UnityEngine
     /// <summary>Assets stored under Application.dataPath/Resources.</summary>
     public static class Resources
     {
-        /// <summary>Reads Resources/path.* as a TextAsset; null if there is no such file.</summary>
+        /// <summary>Reads Resources/path.prefab as a GameObject template, else Resources/path.* as a TextAsset; null if there is no such file.</summary>
         public static T Load<T>(string path) where T : Object
         {
             var fullPath = Path.Combine(Application.dataPath, "Resources", path);
+            if (Prefab.Fits<T>(fullPath + Prefab.Extension) && File.Exists(fullPath + Prefab.Extension))
+            {
+                return Prefab.Build(File.ReadAllText(fullPath + Prefab.Extension)) as T;
+            }
+
             var folder = Path.GetDirectoryName(fullPath);
             var fileName = Path.GetFileName(fullPath);
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(folder))
@@ -212,6 +227,83 @@ namespace UnityEngine
         /// <summary>Frees an asset's data; the stand-in holds nothing beyond the object, so nothing happens.</summary>
         public static void UnloadAsset(Object assetToUnload)
         {
+        }
+    }
+
+    /// <summary>Builds the GameObject templates of prefab assets from their JSON text.</summary>
+    internal static class Prefab
+    {
+        internal const string Extension = ".prefab";
+
+        /// <summary>True when the asset of that name is a prefab and a GameObject is a T.</summary>
+        internal static bool Fits<T>(string assetName) =>
+            assetName.EndsWith(Extension, StringComparison.OrdinalIgnoreCase) && typeof(T).IsAssignableFrom(typeof(GameObject));
+
+        /// <summary>The template: its hierarchy and components, kept out of the scene and never woken.</summary>
+        internal static GameObject Build(string json)
+        {
+            using (var document = JsonDocument.Parse(json))
+            {
+                var template = BuildNode(document.RootElement, null);
+                template._activeSelf = true;
+                return template;
+            }
+        }
+
+        /// <summary>Builds one object under the parent, inactive (a root) or below an inactive root, so no component wakes.</summary>
+        private static GameObject BuildNode(JsonElement node, Transform parent)
+        {
+            var go = new GameObject(node.GetProperty("name").GetString());
+            GameObject.Live.Remove(go);
+            if (parent == null)
+            {
+                go._activeSelf = false;
+            }
+            else
+            {
+                go._transform._parent = parent;
+                parent._children.Add(go._transform);
+            }
+
+            if (node.TryGetProperty("components", out var components))
+            {
+                foreach (var typeName in components.EnumerateArray())
+                {
+                    var type = FindType(typeName.GetString());
+                    if (type == null)
+                    {
+                        Debug.LogError("Prefab component type not found: " + typeName.GetString());
+                        continue;
+                    }
+
+                    go.AddComponent(type);
+                }
+            }
+
+            if (node.TryGetProperty("children", out var children))
+            {
+                foreach (var child in children.EnumerateArray())
+                {
+                    BuildNode(child, go._transform);
+                }
+            }
+
+            return go;
+        }
+
+        /// <summary>The type of that full name in any loaded assembly, or null.</summary>
+        private static Type FindType(string fullName)
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var type = assembly.GetType(fullName);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+
+            return null;
         }
     }
 }

@@ -112,6 +112,22 @@ namespace FennoDor.Tests
             Assert.Equal(new Vector3(200, 300, 0), card.transform.position);
         }
 
+        [Fact]
+        public void VerticalSwipeOverASidewaysRowMovesTheScrollRectContent()
+        {
+            var scroll = UIObject(null, "Scroll", Vector3.zero).AddComponent<ScrollRect>();
+            scroll.horizontal = false;
+            scroll.content = UIObject(scroll.gameObject, "Content", Vector3.zero).GetComponent<RectTransform>();
+            var row = UIObject(scroll.content.gameObject, "Row", Vector3.zero).AddComponent<DragableObject>();
+            row.Direction = DragableBase.DragDirection.Horizontal;
+            var swipe = new PointerEventData(EventSystem.current) { delta = new Vector2(5, 120) };
+
+            row.OnBeginDrag(swipe);
+            row.OnDrag(swipe);
+            row.OnEndDrag(swipe);
+            Assert.Equal(new Vector3(0, 120, 0), scroll.content.position);
+        }
+
         private static GameObject UIObject(GameObject parent, string name, Vector3 localPosition)
         {
             var go = new GameObject(name);

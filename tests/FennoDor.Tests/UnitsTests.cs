@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using FennoDor.Core.Animation;
+using FennoDor.Core.AssetManagement;
 using FennoDor.Core.Unit;
+using FennoDor.Core.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -112,6 +116,42 @@ namespace FennoDor.Tests
 
             var log = CaptureConsole(() => UnitFactory.UnLoad("Units/ghost"));
             Assert.Contains("[UnitFactory] not cached asset:/Units/ghost", log);
+        }
+
+        [Fact]
+        public void UnitFactoryPrefabsFromResourcesAndBundlesInstantiateIntoPlayingUnits()
+        {
+            Animator.DefaultClipLength = 0.5f;
+            const string prefab = "{\"name\": \"Hero\", \"components\": [\"FennoDor.Tests.UnitsTests+HeroUnit\"], "
+                + "\"children\": [{\"name\": \"Body\", \"components\": [\"UnityEngine.Animator\", \"FennoDor.Core.Animation.ControllerBase\"]}]}";
+            Directory.CreateDirectory(Path.Combine(Data, "Resources", "Hero"));
+            File.WriteAllText(Path.Combine(Data, "Resources", "Hero", "hero01.prefab"), prefab);
+            WriteBundle(Path.Combine(Streaming, "units"), ("hero01.prefab", Encoding.UTF8.GetBytes(prefab)));
+            AssetDataModel.SerializeDataToFile(new MasterDefinitionModel { Version = 3 }, Path.Combine(Streaming, "master_definition.json"));
+            var updateManager = new UpdateManager("3");
+            var settled = false;
+            IEnumerator Settle()
+            {
+                yield return updateManager.LoadSavedMasterDefinition();
+                settled = true;
+            }
+
+            CoroutineUtility.UtilityStartCoroutine(Settle());
+            Assert.True(EngineHost.RunUntil(() => settled, 5f));
+            AssetBundleManager.GetInstance().SetUpdateManager(updateManager);
+
+            foreach (var template in new[] { UnitFactory.Load<GameObject>("Hero/hero01"), UnitFactory.Load<GameObject>("hero01.prefab", "units") })
+            {
+                var hero = UnityEngine.Object.Instantiate(template).GetComponent<HeroUnit>();
+                var events = new List<string>();
+                hero.Act("attack", events.Add);
+                EngineHost.RunFrames(35);
+                Assert.Equal(new[] { "start", "complete" }, events);
+                Assert.Equal(0f, template.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime);
+            }
+
+            UnitFactory.UnLoad("Hero/hero01");
+            UnitFactory.UnLoad("hero01.prefab", "units");
         }
 
         private static HeroUnit Hero()
