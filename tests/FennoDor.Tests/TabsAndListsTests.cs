@@ -53,7 +53,6 @@ namespace FennoDor.Tests
 
             list.Show(3);
             Assert.Equal(3, content.transform.childCount);
-            Assert.Equal(new[] { 0, 1, 2 }, list.Filled);
             var rows = Enumerable.Range(0, 3).Select(i => content.transform.GetChild(i).GetComponent<Toggle>()).ToArray();
             Assert.Same(template, rows[0]);
             list.SetSelect(2);
@@ -170,14 +169,10 @@ namespace FennoDor.Tests
             return child;
         }
 
-        /// <summary>A list of toggle rows that records the rows it fills.</summary>
+        /// <summary>A list of toggle rows.</summary>
         private sealed class RowList : TabListControl<Toggle>
         {
-            public readonly List<int> Filled = new List<int>();
-
             public void Show(int size) => Refresh(size);
-
-            protected override void OnRefreshData(Toggle item, int index) => Filled.Add(index);
         }
     }
 }

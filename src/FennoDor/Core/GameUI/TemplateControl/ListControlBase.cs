@@ -6,7 +6,7 @@ namespace FennoDor.Core.GameUI.TemplateControl
 {
     /// <summary>
     /// Plain list that shows one row per data entry under a content transform, cloning rows from
-    /// a template. A subclass fills a row with data in OnRefreshData.
+    /// a template.
     /// </summary>
     public abstract class ListControlBase<TItem> : MonoBehaviour where TItem : Component
     {
@@ -21,11 +21,6 @@ namespace FennoDor.Core.GameUI.TemplateControl
         /// The row that new rows are cloned from.
         /// </summary>
         public TItem ItemTemplate { get; private set; }
-
-        /// <summary>
-        /// Called for each shown row with its index, to fill it with data.
-        /// </summary>
-        protected abstract void OnRefreshData(TItem item, int index);
 
         /// <summary>
         /// Keeps the content and the template. A template that already sits under the content
@@ -45,7 +40,7 @@ namespace FennoDor.Core.GameUI.TemplateControl
 
         /// <summary>
         /// Shows exactly size rows, cloning the template when more are needed and hiding the
-        /// rest, and fills each shown row through OnRefreshData.
+        /// rest.
         /// </summary>
         public void UpdateData(int size)
         {
@@ -58,12 +53,7 @@ namespace FennoDor.Core.GameUI.TemplateControl
 
             for (int i = 0; i < _items.Count; i++)
             {
-                bool shown = i < size;
-                _items[i].gameObject.SetActive(shown);
-                if (shown)
-                {
-                    OnRefreshData(_items[i], i);
-                }
+                _items[i].gameObject.SetActive(i < size);
             }
         }
     }
