@@ -18,7 +18,7 @@ public class NumberChangeText : MonoBehaviour
             if (!float.TryParse(Target.text, out _old)) _old = 0;
             Target.DOKill();
             var x = DOTween.To(() => _number, (n) => _number = n, 
-                value, Duration);
+                value, Duration).SetTarget(Target);
             x.onUpdate = (() =>
             {
                 Target.text = ((int)_number).ToString();

@@ -47,6 +47,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>Sets the object by which the tween is found and killed.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         /// <summary>Sets the callback raised when the tween completes.</summary>
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {

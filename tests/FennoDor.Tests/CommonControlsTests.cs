@@ -59,6 +59,28 @@ namespace FennoDor.Tests
         }
 
         [Fact]
+        public void SetValueThatLeavesTheTextAsItIsDoesNotSwallowTheNextEdit()
+        {
+            var root = new GameObject("Number");
+            root.SetActive(false);
+            var control = root.AddComponent<NumberControl>();
+            var input = control.InputField = Child(root, "Input").AddComponent<InputField>();
+            control.AddButton = Child(root, "Add").AddComponent<Button>();
+            control.MinusButton = Child(root, "Minus").AddComponent<Button>();
+            input.text = "0";
+            root.SetActive(true);
+            var values = new List<int>();
+            control.OnValueChanged = values.Add;
+
+            input.text = "4";
+            control.SetValue(2);
+            control.SetValue(2);
+            input.text = "xyz";
+            Assert.Equal("1", input.text);
+            Assert.Equal(new[] { 4, 1 }, values);
+        }
+
+        [Fact]
         public void PointClickHandlerIgnoresTheReleaseThatEndsADragAndHandlersAddUp()
         {
             var card = new GameObject("Card");

@@ -25,13 +25,21 @@ namespace FennoDor.Tests
 
         public class Panel : MonoBehaviour
         {
-            [AutoFind]
+            [AutoFind, AutoBind]
             public GameObject Header;
             [AutoFind]
             public Text Title;
-            [AutoFind]
+            [AutoFind, AutoBind]
             public Image Icon;
             public Text Unmarked;
+        }
+
+        public class Badge : MonoBehaviour
+        {
+            [AutoFind]
+            public Text Title;
+            [AutoBind]
+            public Image Icon;
         }
 
         [Fact]
@@ -96,6 +104,20 @@ namespace FennoDor.Tests
             UnityEngine.Object.Destroy(kept);
             Assert.True(ReflectionUtility.AutoFindObject(panel));
             Assert.Same(header, panel.Header);
+        }
+
+        [Fact]
+        public void AutoBindFillsTheFieldsMarkedAutoBindAndNotThoseMarkedAutoFind()
+        {
+            var root = new GameObject("Badge");
+            var badge = root.AddComponent<Badge>();
+            new GameObject("Title", typeof(Text)).transform.SetParent(root.transform, false);
+            var icon = new GameObject("Icon");
+            icon.transform.SetParent(root.transform, false);
+
+            Assert.True(ReflectionUtility.AutoBindObject(badge));
+            Assert.Null(badge.Title);
+            Assert.Same(icon.GetComponent<Image>(), badge.Icon);
         }
 
         [Fact]

@@ -98,6 +98,23 @@ namespace FennoDor.Tests
         }
 
         [Fact]
+        public void ScrollToIndexBringsTheRowBelowTheTopPaddingFromAnyScrollPosition()
+        {
+            var (scrollRect, content, template) = ScrollView(new Vector2(100, 300), new Vector2(100, 90));
+            var (list, _) = LoopList(scrollRect, content, template);
+            list.Padding = new RectOffset(0, 0, 5, 0);
+            list.UpdateData(20);
+            var top = content.localPosition;
+
+            list.ScrollToIndex(10);
+            Assert.Equal(top + new Vector3(0, 905, 0), content.localPosition);
+            list.ScrollToIndex(3);
+            EngineHost.RunFrame();
+            Assert.Equal(top + new Vector3(0, 275, 0), content.localPosition);
+            Assert.Equal(3, list.Items.First().PositionIndex);
+        }
+
+        [Fact]
         public void HorizontalLoopListLaysOutLinesAcrossAndLeavesRowsPastTheDataAlone()
         {
             var (scrollRect, content, template) = ScrollView(new Vector2(300, 200), new Vector2(100, 100));

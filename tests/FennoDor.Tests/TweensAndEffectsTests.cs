@@ -80,6 +80,20 @@ namespace FennoDor.Tests
         }
 
         [Fact]
+        public void ANewNumberStopsTheCountStillRunning()
+        {
+            var counter = new GameObject("Gold").AddComponent<NumberChangeText>();
+            counter.Target = counter.GetComponent<Text>();
+            counter.Duration = 2f;
+            counter.Number = 1000;
+            EngineHost.RunFrames(30);
+            counter.Duration = 0.5f;
+            counter.Number = 80;
+            EngineHost.RunFrames(120);
+            Assert.Equal("80", counter.Target.text);
+        }
+
+        [Fact]
         public void TweenerPlayerCompletesWhenAllItsTweensFinish()
         {
             var root = new GameObject("Panel");

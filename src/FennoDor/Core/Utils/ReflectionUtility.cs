@@ -79,14 +79,14 @@ namespace FennoDor.Core.Utils {
 		}
 
 		/// <summary>
-		/// Works like AutoFindObject, but adds the component to the child when it lacks one. It
-		/// selects fields by AutoFindAttribute, not AutoBindAttribute.
+		/// Works like AutoFindObject, but fills the fields marked AutoBind and adds the component
+		/// to the child when it lacks one.
 		/// </summary>
 		public static bool AutoBindObject(MonoBehaviour obj) {
 			FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 			bool _allGood = true;
 			foreach (var field in fields) {
-				object[] att = field.GetCustomAttributes(typeof(AutoFindAttribute), false);
+				object[] att = field.GetCustomAttributes(typeof(AutoBindAttribute), false);
 				if (att.Length <= 0) 
 					continue;
 

@@ -89,11 +89,12 @@ namespace FennoDor.Core.GameUI.CommonControl
         }
 
         /// <summary>
-        /// Sets the flag first, so the change event raised by this text write is skipped.
+        /// Sets the flag only when the text changes, since only then is a change event raised;
+        /// that event is then skipped.
         /// </summary>
         public void SetValue(int value)
         {
-            _codeChange = true;
+            _codeChange = InputField.text != value.ToString();
             InputField.text = value.ToString();
         }
 

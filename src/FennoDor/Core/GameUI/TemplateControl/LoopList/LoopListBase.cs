@@ -519,7 +519,7 @@ namespace FennoDor.Core.GameUI.TemplateControl.LoopList
             if (_direction == ListDirection.Vertical)
             {
                 var lineNumber = positionIndex / _countPerLine;
-                relatedPosition.y = relatedPosition.y - lineNumber * (_itemTemplate.Height + SpaceY) + Padding.top;
+                relatedPosition.y = relatedPosition.y - lineNumber * (_itemTemplate.Height + SpaceY) - Padding.top;
             }
             else
             {
@@ -527,7 +527,7 @@ namespace FennoDor.Core.GameUI.TemplateControl.LoopList
                 relatedPosition.x = relatedPosition.x + lineNumber * (_itemTemplate.Width + SpaceX) + Padding.left;
             }
 
-            return -relatedPosition;
+            return _content.localPosition - relatedPosition;
         }
 
         public void ScrollToIndex(int positionIndex)
