@@ -26,14 +26,20 @@ namespace ILRuntime.CLR.TypeSystem
     }
 
     /// <summary>
-    /// A type of the loaded script assembly.
+    /// A type handle over a reflected type.
     /// </summary>
-    public class ILType : IType
+    public abstract class ReflectedType : IType
     {
-        /// <summary>Wraps a type of the script assembly.</summary>
-        public ILType(Type type)
+        readonly Assembly _scripts;
+
+        /// <summary>
+        /// Wraps a type; scripts is the script assembly whose types are searched for methods, or
+        /// null to search every base type.
+        /// </summary>
+        protected ReflectedType(Type type, Assembly scripts)
         {
             ReflectionType = type;
+            _scripts = scripts;
         }
 
         /// <summary>The reflected type.</summary>
@@ -43,18 +49,18 @@ namespace ILRuntime.CLR.TypeSystem
         public string FullName => ReflectionType.FullName;
 
         /// <summary>
-        /// Finds a method that the type, or a base type within the script assembly, declares
-        /// (only the type itself when declaredOnly). Methods of CLR base types are not found.
+        /// Finds a method that the type or a searched base type declares (only the type itself
+        /// when declaredOnly), any access: an ILMethod when a script type declares it, else a
+        /// CLRMethod.
         /// </summary>
         public IMethod GetMethod(string name, int paramCount, bool declaredOnly = false)
         {
-            Assembly scripts = ReflectionType.Assembly;
-            for (Type t = ReflectionType; t != null && t.Assembly == scripts; t = t.BaseType)
+            for (Type t = ReflectionType; t != null && (_scripts == null || t.Assembly == _scripts); t = t.BaseType)
             {
                 MethodInfo m = MethodLookup.FindDeclared(t, name, paramCount, false);
                 if (m != null)
                 {
-                    return new ILMethod(m);
+                    return t.Assembly == _scripts ? new ILMethod(m) : new CLRMethod(m);
                 }
                 if (declaredOnly)
                 {
@@ -69,7 +75,7 @@ namespace ILRuntime.CLR.TypeSystem
         /// </summary>
         public IMethod GetVirtualMethod(IMethod method)
         {
-            return MethodLookup.FindOverride(ReflectionType, method, ReflectionType.Assembly);
+            return MethodLookup.FindOverride(ReflectionType, method, _scripts);
         }
 
         /// <summary>Gives the full name.</summary>
@@ -80,52 +86,24 @@ namespace ILRuntime.CLR.TypeSystem
     }
 
     /// <summary>
+    /// A type of the loaded script assembly; methods of CLR base types are not found by GetMethod.
+    /// </summary>
+    public class ILType : ReflectedType
+    {
+        /// <summary>Wraps a type of the script assembly.</summary>
+        public ILType(Type type) : base(type, type.Assembly)
+        {
+        }
+    }
+
+    /// <summary>
     /// A CLR type outside the script assembly.
     /// </summary>
-    public class CLRType : IType
+    public class CLRType : ReflectedType
     {
         /// <summary>Wraps a CLR type.</summary>
-        public CLRType(Type type)
+        public CLRType(Type type) : base(type, null)
         {
-            ReflectionType = type;
-        }
-
-        /// <summary>The reflected type.</summary>
-        public Type ReflectionType { get; }
-
-        /// <summary>The type's full name.</summary>
-        public string FullName => ReflectionType.FullName;
-
-        /// <summary>
-        /// Finds a method of the type (with inherited ones unless declaredOnly), any access.
-        /// </summary>
-        public IMethod GetMethod(string name, int paramCount, bool declaredOnly = false)
-        {
-            for (Type t = ReflectionType; t != null; t = t.BaseType)
-            {
-                MethodInfo m = MethodLookup.FindDeclared(t, name, paramCount, false);
-                if (m != null)
-                {
-                    return new CLRMethod(m);
-                }
-                if (declaredOnly)
-                {
-                    break;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>Gives the nearest override of the method on this type.</summary>
-        public IMethod GetVirtualMethod(IMethod method)
-        {
-            return MethodLookup.FindOverride(ReflectionType, method, null);
-        }
-
-        /// <summary>Gives the full name.</summary>
-        public override string ToString()
-        {
-            return FullName;
         }
     }
 

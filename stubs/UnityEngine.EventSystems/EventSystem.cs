@@ -34,14 +34,13 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        /// <summary>Whether a handler consumed the event.</summary>
-        public bool used { get; private set; }
-
         /// <summary>The selected object when the event happened.</summary>
         public GameObject selectedObject { get; set; }
 
-        /// <summary>Marks the event as consumed.</summary>
-        public void Use() => used = true;
+        /// <summary>Marks the event as consumed; no other handler here looks at it.</summary>
+        public void Use()
+        {
+        }
     }
 
     /// <summary>Data of a pointer (mouse or touch) event.</summary>

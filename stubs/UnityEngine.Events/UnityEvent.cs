@@ -15,9 +15,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> Calls = new List<Delegate>();
-
-        /// <summary>Removes every listener.</summary>
-        public void RemoveAllListeners() => Calls.Clear();
     }
 
     /// <summary>An event without arguments.</summary>
@@ -25,9 +22,6 @@ namespace UnityEngine.Events
     {
         /// <summary>Adds a listener.</summary>
         public void AddListener(UnityAction call) => Calls.Add(call);
-
-        /// <summary>Removes every registration of that listener.</summary>
-        public void RemoveListener(UnityAction call) => Calls.RemoveAll(c => c.Equals(call));
 
         /// <summary>Calls the listeners in the order they were added.</summary>
         public void Invoke()
@@ -44,9 +38,6 @@ namespace UnityEngine.Events
     {
         /// <summary>Adds a listener.</summary>
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-
-        /// <summary>Removes every registration of that listener.</summary>
-        public void RemoveListener(UnityAction<T0> call) => Calls.RemoveAll(c => c.Equals(call));
 
         /// <summary>Calls the listeners in the order they were added.</summary>
         public void Invoke(T0 arg0)

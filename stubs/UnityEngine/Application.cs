@@ -81,9 +81,6 @@ namespace UnityEngine
         private static Dictionary<string, string> _values;
         private static string _loadedFrom;
 
-        /// <summary>The stored string, or "" if the key is unknown.</summary>
-        public static string GetString(string key) => GetString(key, string.Empty);
-
         /// <summary>The stored string, or defaultValue if the key is unknown.</summary>
         public static string GetString(string key, string defaultValue)
         {

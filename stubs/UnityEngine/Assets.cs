@@ -28,9 +28,6 @@ namespace UnityEngine
         /// <summary>The file's bytes.</summary>
         public byte[] bytes => _bytes;
 
-        /// <summary>The file's text (UTF-8, byte order mark skipped).</summary>
-        public string text => Decode(_bytes);
-
         /// <summary>Decodes UTF-8, honouring a byte order mark.</summary>
         internal static string Decode(byte[] data)
         {
@@ -71,15 +68,9 @@ namespace UnityEngine
     /// <summary>A rectangle of a texture shown by UI images.</summary>
     public class Sprite : Object
     {
-        /// <summary>The texture the sprite comes from.</summary>
-        public Texture2D texture { get; private set; }
-
-        /// <summary>The sprite's rectangle in the texture.</summary>
-        public Rect rect { get; private set; }
-
-        /// <summary>Creates a sprite from a rectangle of a texture.</summary>
+        /// <summary>Creates a sprite from a rectangle of a texture, named after the texture.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
+            new Sprite { name = texture.name };
     }
 
     /// <summary>An archive of assets loaded from a file.</summary>

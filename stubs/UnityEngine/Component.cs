@@ -27,9 +27,6 @@ namespace UnityEngine
         /// <summary>The first component of type T on the same GameObject, or null.</summary>
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
-        /// <summary>The first component of that type on the same GameObject, or null.</summary>
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
         /// <summary>The first T on the GameObject or its descendants.</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
 
@@ -38,12 +35,6 @@ namespace UnityEngine
 
         /// <summary>The first T on the GameObject or its ancestors.</summary>
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        /// <summary>Forwards to the GameObject's SendMessage.</summary>
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
-
-        /// <summary>Forwards to the GameObject's SendMessageUpwards.</summary>
-        public void SendMessageUpwards(string methodName, object value = null) => _gameObject.SendMessageUpwards(methodName, value);
 
         /// <summary>The object became active in hierarchy: first Awake, then OnEnable if enabled.</summary>
         internal void Activate()

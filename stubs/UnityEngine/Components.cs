@@ -32,43 +32,24 @@ namespace UnityEngine
         /// <summary>Playback speed; 0 holds the state time.</summary>
         public float speed = 1f;
 
-        private string _state;
-        private float _time;
-
-        /// <summary>Switches to that state at normalizedTime (time = normalizedTime * length).</summary>
+        /// <summary>Switches to that state at normalizedTime; nothing is drawn.</summary>
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
-            _state = stateName;
-            _time = normalizedTime * DefaultClipLength;
         }
 
-        /// <summary>The current state's name, length and normalized time.</summary>
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo(_state, DefaultClipLength, _time / DefaultClipLength);
-
-        /// <summary>Advances the state time by Time.deltaTime * speed.</summary>
-        internal override void EngineUpdate() => _time += Time.deltaTime * speed;
+        /// <summary>The current state's length.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(DefaultClipLength);
     }
 
     /// <summary>A snapshot of an animator state.</summary>
     public struct AnimatorStateInfo
     {
-        private readonly string _name;
-
         /// <summary>Length of the state's clip in seconds.</summary>
         public float length;
 
-        /// <summary>Time in the state in clip lengths (1 = one full play; keeps growing past 1).</summary>
-        public float normalizedTime;
-
-        internal AnimatorStateInfo(string name, float length, float normalizedTime)
+        internal AnimatorStateInfo(float length)
         {
-            _name = name;
             this.length = length;
-            this.normalizedTime = normalizedTime;
         }
-
-        /// <summary>Whether this is the state of that name.</summary>
-        public bool IsName(string name) => _name != null && _name == name;
     }
 }

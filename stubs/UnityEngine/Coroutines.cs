@@ -19,18 +19,8 @@ namespace UnityEngine
         internal bool Done;
         internal object Waiting;
         internal int WaitFrame;
-        internal double WaitStart;
 
         internal Coroutine(MonoBehaviour owner) => Owner = owner;
-    }
-
-    /// <summary>Waits the given number of game seconds.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-
-        /// <summary>Waits that many game seconds.</summary>
-        public WaitForSeconds(float seconds) => Seconds = seconds;
     }
 
     /// <summary>A yield instruction that waits while keepWaiting is true.</summary>
@@ -144,7 +134,6 @@ namespace UnityEngine
 
                 coroutine.Waiting = routine.Current;
                 coroutine.WaitFrame = Time.frameCount;
-                coroutine.WaitStart = Time.Now;
                 return;
             }
 
@@ -156,8 +145,6 @@ namespace UnityEngine
             bool laterFrame = Time.frameCount > coroutine.WaitFrame;
             switch (coroutine.Waiting)
             {
-                case WaitForSeconds wait:
-                    return laterFrame && Time.Now >= coroutine.WaitStart + wait.Seconds;
                 case CustomYieldInstruction custom:
                     return !custom.keepWaiting;
                 case AsyncOperation operation:

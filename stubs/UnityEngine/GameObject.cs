@@ -15,23 +15,9 @@ namespace UnityEngine
         internal Transform _transform;
         internal bool _activeSelf = true;
 
-        /// <summary>Creates an active root object named "New Game Object".</summary>
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         /// <summary>Creates an active root object with that name.</summary>
         public GameObject(string name) : this(name, true)
         {
-        }
-
-        /// <summary>Creates an active root object and adds the given components.</summary>
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         internal GameObject(string name, bool withTransform)
@@ -47,9 +33,6 @@ namespace UnityEngine
 
         /// <summary>The object's Transform (a RectTransform once one was added).</summary>
         public Transform transform => _transform;
-
-        /// <summary>This object.</summary>
-        public GameObject gameObject => this;
 
         /// <summary>The object's own active flag.</summary>
         public bool activeSelf => _activeSelf;

@@ -20,29 +20,8 @@ namespace UnityEngine
             this.y = y;
         }
 
-        /// <summary>(0, 0).</summary>
-        public static Vector2 zero => new Vector2(0f, 0f);
-
-        /// <summary>(1, 1).</summary>
-        public static Vector2 one => new Vector2(1f, 1f);
-
-        /// <summary>Component-wise sum.</summary>
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-
         /// <summary>Component-wise difference.</summary>
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-
-        /// <summary>Negation.</summary>
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-
-        /// <summary>Scales by a number.</summary>
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-
-        /// <summary>Scales by a number.</summary>
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-
-        /// <summary>Divides by a number.</summary>
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
         /// <summary>Approximately equal (squared distance below 1e-10).</summary>
         public static bool operator ==(Vector2 a, Vector2 b)
@@ -53,9 +32,6 @@ namespace UnityEngine
 
         /// <summary>Not approximately equal.</summary>
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-
-        /// <summary>Drops z.</summary>
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
         /// <summary>Adds z = 0.</summary>
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
@@ -119,12 +95,6 @@ namespace UnityEngine
         /// <summary>Scales by a number.</summary>
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 
-        /// <summary>Scales by a number.</summary>
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-
-        /// <summary>Divides by a number.</summary>
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-
         /// <summary>Approximately equal (squared distance below 1e-10).</summary>
         public static bool operator ==(Vector3 a, Vector3 b)
         {
@@ -180,9 +150,6 @@ namespace UnityEngine
         /// <summary>Bottom edge.</summary>
         public float yMin => y;
 
-        /// <summary>Right edge.</summary>
-        public float xMax => x + width;
-
         /// <summary>Top edge.</summary>
         public float yMax => y + height;
     }
@@ -190,11 +157,6 @@ namespace UnityEngine
     /// <summary>Padding on the four sides of a rectangle.</summary>
     public class RectOffset
     {
-        /// <summary>All sides zero.</summary>
-        public RectOffset()
-        {
-        }
-
         /// <summary>Sets the four sides.</summary>
         public RectOffset(int left, int right, int top, int bottom)
         {
@@ -221,9 +183,6 @@ namespace UnityEngine
     public static class Mathf
     {
         /// <summary>Absolute value.</summary>
-        public static float Abs(float f) => Math.Abs(f);
-
-        /// <summary>Absolute value.</summary>
         public static int Abs(int value) => Math.Abs(value);
 
         /// <summary>Limits value to [min, max].</summary>
@@ -242,9 +201,6 @@ namespace UnityEngine
     /// <summary>Random numbers.</summary>
     public static class Random
     {
-        /// <summary>An integer in [min, max); min when max is not above min.</summary>
-        public static int Range(int min, int max) => max > min ? System.Random.Shared.Next(min, max) : min;
-
         /// <summary>A float in [min, max].</summary>
         public static float Range(float min, float max) => min + (float)System.Random.Shared.NextDouble() * (max - min);
 

@@ -64,9 +64,6 @@ namespace UnityEngine.Networking
 
         /// <summary>The downloaded bytes.</summary>
         public byte[] data => Load?.Bytes;
-
-        /// <summary>The downloaded bytes as UTF-8 text.</summary>
-        public string text => TextAsset.Decode(data);
     }
 
     /// <summary>Turns downloaded PNG data into a Texture2D.</summary>

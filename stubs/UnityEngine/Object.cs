@@ -47,9 +47,6 @@ namespace UnityEngine
         public override string ToString() => _destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
         /// <summary>Clones a GameObject or a component's whole GameObject; returns the matching clone.</summary>
-        public static Object Instantiate(Object original) => Cloner.Clone(original);
-
-        /// <summary>Clones a GameObject or a component's whole GameObject; returns the matching clone.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original);

@@ -16,12 +16,8 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>The parent; setting it is SetParent(value, true).</summary>
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value, true); }
-        }
+        /// <summary>The parent, or null for a root.</summary>
+        public Transform parent => _parent;
 
         /// <summary>Number of direct children.</summary>
         public int childCount => _children.Count;

@@ -22,8 +22,8 @@ namespace FennoDor.Tests
         {
             // The saved definition is newer than the streaming one and is kept: "shared" has the
             // same hash in both, "changed" another hash, "remote" is only saved.
-            WriteDefinition(Path.Combine(Streaming, "master_definition.json"), new DateTime(2026, 1, 1), ("shared", "s1"), ("changed", "c1"));
-            WriteDefinition(Path.Combine(AssetFolder, "saved_master_definition.json"), new DateTime(2026, 6, 1), ("shared", "s1"), ("changed", "c2"), ("remote", "r1"));
+            WriteDefinition(Path.Combine(Streaming, "master_definition.json"), 3, new DateTime(2026, 1, 1), ("shared", "s1"), ("changed", "c1"));
+            WriteDefinition(Path.Combine(AssetFolder, "saved_master_definition.json"), 3, new DateTime(2026, 6, 1), ("shared", "s1"), ("changed", "c2"), ("remote", "r1"));
             WriteBundle(Path.Combine(Streaming, "other"), ("AssetBundleManifest", new byte[1]), ("build", Encoding.UTF8.GetBytes("bundled")));
             WriteBundle(Path.Combine(AssetFolder, "other"), ("AssetBundleManifest", new byte[1]), ("build", Encoding.UTF8.GetBytes("downloaded")));
             WriteBundle(Path.Combine(Streaming, "shared"), ("greeting", Encoding.UTF8.GetBytes("shared")));
@@ -36,11 +36,11 @@ namespace FennoDor.Tests
         {
             var manager = LoadManager(out _);
 
-            Assert.Equal("shared", manager.LoadAssetSync<TextAsset>("shared", "greeting").text);
+            Assert.Equal("shared", TextOf(manager.LoadAssetSync<TextAsset>("shared", "greeting")));
             var load = manager.LoadAssetAsync<TextAsset>("changed", "greeting");
             var manifest = manager.LoadManifest();
             Assert.True(EngineHost.RunUntil(() => load.IsDone() && manifest.IsDone(), 5f));
-            Assert.Equal("new", load.GetAsset().text);
+            Assert.Equal("new", TextOf(load.GetAsset()));
             Assert.NotNull(manager.AssetBundleManifestInstance);
         }
 
@@ -51,7 +51,7 @@ namespace FennoDor.Tests
 
             Assert.True(EngineHost.RunUntil(manager.LoadManifest().IsDone, 5f));
             Assert.True(manager.TryGetLoadedAssetBundle("other", out var manifest, out _));
-            Assert.Equal("downloaded", manifest.AssetBundle.LoadAsset<TextAsset>("build").text);
+            Assert.Equal("downloaded", TextOf(manifest.AssetBundle.LoadAsset<TextAsset>("build")));
         }
 
         [Fact]
@@ -77,7 +77,7 @@ namespace FennoDor.Tests
                 Assert.True(EngineHost.RunUntil(() => loaded.HasValue && failed.HasValue, 20f));
 
                 Assert.True(loaded);
-                Assert.Equal("remote", loader.GetBundle().LoadAsset<TextAsset>("greeting").text);
+                Assert.Equal("remote", TextOf(loader.GetBundle().LoadAsset<TextAsset>("greeting")));
                 Assert.True(manager.TryGetLoadedAssetBundle("remote", out _, out var error));
                 Assert.Null(error);
                 Assert.False(failed);
@@ -106,15 +106,13 @@ namespace FennoDor.Tests
         {
             var manager = LoadManager(out _);
             var first = manager.LoadAssetBundleSync("shared");
-            var asset = first.AssetBundle.LoadAsset<TextAsset>("greeting");
 
             manager.UnloadAssetBundle("shared", true);
 
-            Assert.True(asset == null);
             Assert.False(manager.TryGetLoadedAssetBundle("shared", out _, out _));
             var second = manager.LoadAssetBundleSync("shared");
             Assert.NotSame(first, second);
-            Assert.Equal("shared", second.AssetBundle.LoadAsset<TextAsset>("greeting").text);
+            Assert.Equal("shared", TextOf(second.AssetBundle.LoadAsset<TextAsset>("greeting")));
         }
 
         private static AssetBundleManager LoadManager(out UpdateManager updateManager)
@@ -131,22 +129,6 @@ namespace FennoDor.Tests
         {
             yield return routine;
             done();
-        }
-
-        private static void WriteDefinition(string path, DateTime timeStamp, params (string Name, string Hash)[] entries)
-        {
-            var definition = new MasterDefinitionModel { Version = 3, TimeStamp = timeStamp };
-            foreach (var entry in entries)
-            {
-                definition.DataEntryDict[entry.Name] = new RemoteDataEntry
-                {
-                    EntryName = entry.Name, LocalSubFolder = "", RemoteSubFolder = "", DataHash = entry.Hash,
-                    TimeStamp = timeStamp, DataType = AssetDataTypes.AssetBundle, IsRemote = entry.Name == "remote"
-                };
-            }
-
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            AssetDataModel.SerializeDataToFile(definition, path);
         }
     }
 }

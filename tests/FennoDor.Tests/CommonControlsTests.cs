@@ -148,10 +148,6 @@ namespace FennoDor.Tests
                 sprite = first.GetComponent<Image>().sprite;
             }
 
-            Assert.Equal(3, sprite.texture.width);
-            Assert.Equal(2, sprite.texture.height);
-            Assert.Equal(3f, sprite.rect.width);
-            Assert.Equal(2f, sprite.rect.height);
             var second = NewImage(formatter);
             var log = CaptureConsole(() => second.LoadImage("face.png"));
             Assert.Contains("already cache img:", log);
@@ -192,13 +188,6 @@ namespace FennoDor.Tests
             var image = new GameObject("Avatar").AddComponent<RemoteImage>();
             image.RemoteUriFormatter = formatter;
             return image;
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
         }
 
         /// <summary>A valid grey PNG of that size.</summary>

@@ -83,10 +83,10 @@ namespace FennoDor.Tests
             var panel = root.AddComponent<Panel>();
             var header = new GameObject("Header");
             header.transform.SetParent(root.transform, false);
-            var title = new GameObject("Title", typeof(Text));
+            var title = new GameObject("Title").AddComponent<Text>();
             title.transform.SetParent(header.transform, false);
             new GameObject("Icon").transform.SetParent(root.transform, false);
-            new GameObject("Unmarked", typeof(Text)).transform.SetParent(root.transform, false);
+            new GameObject("Unmarked").AddComponent<Text>().transform.SetParent(root.transform, false);
 
             Assert.False(ReflectionUtility.AutoFindObject(panel));
             Assert.Same(header, panel.Header);
@@ -111,7 +111,7 @@ namespace FennoDor.Tests
         {
             var root = new GameObject("Badge");
             var badge = root.AddComponent<Badge>();
-            new GameObject("Title", typeof(Text)).transform.SetParent(root.transform, false);
+            new GameObject("Title").AddComponent<Text>().transform.SetParent(root.transform, false);
             var icon = new GameObject("Icon");
             icon.transform.SetParent(root.transform, false);
 

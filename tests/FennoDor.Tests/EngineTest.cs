@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Text;
 using FennoDor.Core.AssetManagement;
 using Stubs.Servers;
 using UnityEngine;
@@ -93,6 +94,45 @@ namespace FennoDor.Tests
             }
 
             return writer.ToString();
+        }
+
+        /// <summary>
+        /// Creates an object under the parent, keeping its local position.
+        /// </summary>
+        protected static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>
+        /// Writes a master definition whose entries are asset bundles named by path ("ui/menu" is
+        /// "menu" in sub-folder "ui"), all with the definition's timestamp; an entry named
+        /// "remote" is a remote one.
+        /// </summary>
+        protected static void WriteDefinition(string path, long version, DateTime timeStamp, params (string Name, string Hash)[] entries)
+        {
+            var definition = new MasterDefinitionModel { Version = version, TimeStamp = timeStamp };
+            foreach (var entry in entries)
+            {
+                definition.DataEntryDict[entry.Name] = new RemoteDataEntry
+                {
+                    EntryName = Path.GetFileName(entry.Name), LocalSubFolder = Path.GetDirectoryName(entry.Name), RemoteSubFolder = Path.GetDirectoryName(entry.Name),
+                    DataHash = entry.Hash, TimeStamp = timeStamp, SizeInBytes = 100, DataType = AssetDataTypes.AssetBundle, IsRemote = entry.Name == "remote"
+                };
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            AssetDataModel.SerializeDataToFile(definition, path);
+        }
+
+        /// <summary>
+        /// The text of a text asset, read as UTF-8.
+        /// </summary>
+        protected static string TextOf(TextAsset asset)
+        {
+            return Encoding.UTF8.GetString(asset.bytes);
         }
 
         /// <summary>

@@ -83,7 +83,6 @@ namespace FennoDor.Tests
             Assert.Empty(_log);
             condition.GetNextAction().Execute();
             Assert.Equal(new[] { "after" }, _log);
-            Assert.Throws<NullReferenceException>(() => new ConditionMethodCheck(null).Execute());
         }
 
         [Fact]

@@ -5,7 +5,6 @@ using FennoDor.Core.AssetManagement;
 using FennoDor.Core.Base;
 using FennoDor.Core.GameUI;
 using FennoDor.ILScript;
-using ILRuntime.Runtime.Enviorment;
 using Stubs.Servers;
 using UnityEngine;
 using Xunit;
@@ -59,7 +58,6 @@ namespace FennoDor.Tests
 
             var popup = ScriptManager.GetInstance<UIPopupBase>("Hotfix.Popup");
 
-            Assert.IsAssignableFrom<CrossBindingAdaptorType>(popup);
             Assert.Equal(UIComponentType.Popup, popup.Type);
             var log = CaptureConsole(() =>
             {

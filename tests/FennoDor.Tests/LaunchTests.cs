@@ -97,24 +97,9 @@ namespace FennoDor.Tests
         private static string BundleText(string path)
         {
             var bundle = AssetBundle.LoadFromFile(path);
-            var text = bundle.LoadAsset<TextAsset>("greeting").text;
+            var text = TextOf(bundle.LoadAsset<TextAsset>("greeting"));
             bundle.Unload(true);
             return text;
-        }
-
-        private static void WriteDefinition(string path, long version, DateTime timeStamp, params (string Name, string Hash)[] entries)
-        {
-            var definition = new MasterDefinitionModel { Version = version, TimeStamp = timeStamp };
-            foreach (var entry in entries)
-            {
-                definition.DataEntryDict[entry.Name] = new RemoteDataEntry
-                {
-                    EntryName = Path.GetFileName(entry.Name), LocalSubFolder = Path.GetDirectoryName(entry.Name), RemoteSubFolder = Path.GetDirectoryName(entry.Name), DataHash = entry.Hash,
-                    TimeStamp = entry.Hash == "e1" ? new DateTime(2026, 1, 1) : timeStamp, SizeInBytes = 100, DataType = AssetDataTypes.AssetBundle
-                };
-            }
-
-            AssetDataModel.SerializeDataToFile(definition, path);
         }
     }
 }

@@ -179,13 +179,6 @@ namespace FennoDor.Tests
             return (list, filled);
         }
 
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         /// <summary>A list of toggle rows.</summary>
         private sealed class RowList : TabListControl<Toggle>
         {

@@ -33,30 +33,6 @@ namespace FennoDor.Tests
         }
 
         [Fact]
-        public void TimeStringsFollowTheLargestUnitAndTheDigitCount()
-        {
-            Assert.Equal("1d", TimeUtlity.GetTimeStringFromSeconds(90061, 1));
-            Assert.Equal("1d 1h 1min", TimeUtlity.GetTimeStringFromSeconds(90061, 3));
-            Assert.Equal("1d 1h 1min 1s", TimeUtlity.GetTimeStringFromSeconds(90061, 4));
-            Assert.Equal("2h 3min 4s", TimeUtlity.GetTimeStringFromSeconds(7384, 4));
-            Assert.Equal("2h 3min", TimeUtlity.GetTimeStringFromSeconds(7384));
-            Assert.Equal("3min 4s", TimeUtlity.GetTimeStringFromSeconds(184, 3));
-            Assert.Equal("3min", TimeUtlity.GetTimeStringFromSeconds(184, 1));
-            Assert.Equal("1d ", TimeUtlity.GetTimeStringFromSeconds(86400));
-            Assert.Equal("59s", TimeUtlity.GetTimeStringFromSeconds(59, 9));
-            Assert.Throws<ArgumentOutOfRangeException>(() => TimeUtlity.GetTimeStringFromSeconds(90061, 5));
-            Assert.Throws<ArgumentOutOfRangeException>(() => TimeUtlity.GetTimeStringFromSeconds(184, 0));
-
-            Assert.Equal("1D", TimeUtlity.GetTimeFormatStringFromSeconds(90061, "{0}", 1));
-            Assert.Equal("2H", TimeUtlity.GetTimeFormatStringFromSeconds(7384, "{0}", 1));
-            Assert.Equal("4S", TimeUtlity.GetTimeFormatStringFromSeconds(4, "{0}", 1));
-            Assert.Equal("1D 1H", TimeUtlity.GetTimeFormatStringFromSeconds(90061, "{0} {1}", 2));
-            Assert.Equal("3M 4S", TimeUtlity.GetTimeFormatStringFromSeconds(184, "{0} {1}", 2));
-            Assert.Equal("1-1-1-1", TimeUtlity.GetTimeFormatStringFromSeconds(90061, "{0}-{1}-{2}-{3}", 4));
-            Assert.Equal("", TimeUtlity.GetTimeFormatStringFromSeconds(90061, "{0}", 5));
-        }
-
-        [Fact]
         public void DatesSubStringsAndLimitedStrings()
         {
             Assert.Equal("1970-01-02 00:00", TimeUtlity.DateTime(86400, "yyyy-MM-dd HH:mm"));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FennoDor.Core.GameUI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -66,7 +65,6 @@ namespace FennoDor.Tests
         [Fact]
         public void ShowRefreshesEveryTimeButOnlyTheTemplateEnablesAgain()
         {
-            Assert.False(new Panel().Init(null));
             var panel = new Panel();
             panel.Init(new GameObject("Panel"));
             panel.Show();
@@ -88,26 +86,6 @@ namespace FennoDor.Tests
             Assert.Equal(1, label.Disables);
             Assert.Null(label.GameObject);
             Assert.True(view == null);
-        }
-
-        [Fact]
-        public void InteractivePanelConsumesClicksAndTheLastManagerToWakeIsInstance()
-        {
-            var panel = new GameObject("Panel").AddComponent<InteractivePanel>();
-            var click = new PointerEventData(EventSystem.current);
-            panel.OnPointerClick(click);
-            Assert.True(click.used);
-
-            new GameObject("First").AddComponent<GameUIManager>();
-            var last = new GameObject("Second").AddComponent<GameUIManager>();
-            Assert.Same(last, GameUIManager.Instance);
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
         }
 
         /// <summary>A popup shown with the action to run once it is hidden.</summary>

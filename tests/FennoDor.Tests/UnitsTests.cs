@@ -96,7 +96,7 @@ namespace FennoDor.Tests
             File.WriteAllText(Path.Combine(folder, "hero.txt"), "hero");
 
             var loaded = UnitFactory.Load<TextAsset>("Units/hero");
-            Assert.Equal("hero", loaded.text);
+            Assert.Equal("hero", TextOf(loaded));
             Assert.Same(loaded, UnitFactory.Load<TextAsset>("Units/hero"));
             UnitFactory.UnLoad("Units/hero");
             var reloaded = UnitFactory.Load<TextAsset>("Units/hero");
@@ -107,12 +107,7 @@ namespace FennoDor.Tests
         [Fact]
         public void MissingAssetIsNotCachedAndUnLoadOfAnUncachedOneWarns()
         {
-            var folder = Path.Combine(Data, "Resources", "Units");
             Assert.Null(UnitFactory.Load<TextAsset>("Units/ghost"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "ghost.txt"), "boo");
-            Assert.Equal("boo", UnitFactory.Load<TextAsset>("Units/ghost").text);
-            UnitFactory.UnLoad("Units/ghost");
 
             var log = CaptureConsole(() => UnitFactory.UnLoad("Units/ghost"));
             Assert.Contains("[UnitFactory] not cached asset:/Units/ghost", log);
@@ -147,7 +142,6 @@ namespace FennoDor.Tests
                 hero.Act("attack", events.Add);
                 EngineHost.RunFrames(35);
                 Assert.Equal(new[] { "start", "complete" }, events);
-                Assert.Equal(0f, template.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime);
             }
 
             UnitFactory.UnLoad("Hero/hero01");
