@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using ILRuntime.CLR.Method;
 using ILRuntime.CLR.TypeSystem;
 using ILRuntime.Runtime.Intepreter;
@@ -50,16 +49,8 @@ namespace ILRuntime.Runtime.Enviorment
             {
                 return null;
             }
-            try
-            {
-                object obj = Activator.CreateInstance(type, AnyInstance, null, args, null);
-                return new ILTypeInstance(new ILType(type), obj);
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
-            }
+            object obj = Activator.CreateInstance(type, AnyInstance | BindingFlags.DoNotWrapExceptions, null, args, null);
+            return new ILTypeInstance(new ILType(type), obj);
         }
 
         /// <summary>
@@ -99,12 +90,7 @@ namespace ILRuntime.Runtime.Enviorment
             }
             try
             {
-                return info.Invoke(target, p ?? Array.Empty<object>());
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
+                return info.Invoke(target, BindingFlags.DoNotWrapExceptions, null, p ?? Array.Empty<object>(), null);
             }
             finally
             {

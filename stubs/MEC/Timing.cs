@@ -49,11 +49,10 @@ namespace MEC
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
         {
             var routine = new Routine { Id = ++_lastId, Body = coroutine };
-            if (!Step(routine))
+            if (Step(routine))
             {
-                return new CoroutineHandle(routine.Id);
+                _running.Add(routine);
             }
-            _running.Add(routine);
             return new CoroutineHandle(routine.Id);
         }
 

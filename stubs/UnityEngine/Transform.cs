@@ -46,9 +46,6 @@ namespace UnityEngine
         /// <summary>World scale: the product of the local scales up to the root.</summary>
         public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
-        /// <summary>Same as SetParent(parent, true).</summary>
-        public void SetParent(Transform parent) => SetParent(parent, true);
-
         /// <summary>Moves this transform under a new parent (null for root), keeping its world position and scale if asked.</summary>
         public void SetParent(Transform parent, bool worldPositionStays)
         {

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Text;
 using FennoDor.Core.AssetManagement;
@@ -113,22 +112,6 @@ namespace FennoDor.Tests
             var second = manager.LoadAssetBundleSync("shared");
             Assert.NotSame(first, second);
             Assert.Equal("shared", TextOf(second.AssetBundle.LoadAsset<TextAsset>("greeting")));
-        }
-
-        private static AssetBundleManager LoadManager(out UpdateManager updateManager)
-        {
-            var loaded = false;
-            updateManager = new UpdateManager("3");
-            CoroutineUtility.UtilityStartCoroutine(Then(updateManager.LoadSavedMasterDefinition(), () => loaded = true));
-            Assert.True(EngineHost.RunUntil(() => loaded, 5f));
-            AssetBundleManager.GetInstance().SetUpdateManager(updateManager);
-            return AssetBundleManager.GetInstance();
-        }
-
-        private static IEnumerator Then(IEnumerator routine, Action done)
-        {
-            yield return routine;
-            done();
         }
     }
 }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
 using FennoDor.Core.AssetManagement;
+using FennoDor.Core.Utils;
 using Stubs.Servers;
 using UnityEngine;
 using Xunit;
@@ -125,6 +127,26 @@ namespace FennoDor.Tests
 
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             AssetDataModel.SerializeDataToFile(definition, path);
+        }
+
+        /// <summary>
+        /// Settles the saved master definition with a new UpdateManager, as the launcher's first
+        /// step does, and hands that manager to the AssetBundleManager, which it gives.
+        /// </summary>
+        protected static AssetBundleManager LoadManager(out UpdateManager updateManager)
+        {
+            var loaded = false;
+            updateManager = new UpdateManager("3");
+            CoroutineUtility.UtilityStartCoroutine(Then(updateManager.LoadSavedMasterDefinition(), () => loaded = true));
+            Assert.True(EngineHost.RunUntil(() => loaded, 5f));
+            AssetBundleManager.GetInstance().SetUpdateManager(updateManager);
+            return AssetBundleManager.GetInstance();
+        }
+
+        private static IEnumerator Then(IEnumerator routine, Action done)
+        {
+            yield return routine;
+            done();
         }
 
         /// <summary>

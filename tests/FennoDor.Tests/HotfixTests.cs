@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using FennoDor.Core.AssetManagement;
 using FennoDor.Core.Base;
 using FennoDor.Core.GameUI;
 using FennoDor.ILScript;
-using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -20,10 +18,9 @@ namespace FennoDor.Tests
         public HotfixTests()
         {
             Directory.CreateDirectory(RemoteFolder);
-            var definition = new MasterDefinitionModel { Version = 3, TimeStamp = new DateTime(2026, 1, 1) };
             foreach (var folder in new[] { Streaming, RemoteFolder })
             {
-                AssetDataModel.SerializeDataToFile(definition, Path.Combine(folder, "master_definition.json"));
+                WriteDefinition(Path.Combine(folder, "master_definition.json"), 3, new DateTime(2026, 1, 1));
                 WriteBundle(Path.Combine(folder, "other"), ("AssetBundleManifest", new byte[1]));
             }
         }

@@ -1,12 +1,9 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using FennoDor.Core.Animation;
-using FennoDor.Core.AssetManagement;
 using FennoDor.Core.Unit;
-using FennoDor.Core.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -122,18 +119,8 @@ namespace FennoDor.Tests
             Directory.CreateDirectory(Path.Combine(Data, "Resources", "Hero"));
             File.WriteAllText(Path.Combine(Data, "Resources", "Hero", "hero01.prefab"), prefab);
             WriteBundle(Path.Combine(Streaming, "units"), ("hero01.prefab", Encoding.UTF8.GetBytes(prefab)));
-            AssetDataModel.SerializeDataToFile(new MasterDefinitionModel { Version = 3 }, Path.Combine(Streaming, "master_definition.json"));
-            var updateManager = new UpdateManager("3");
-            var settled = false;
-            IEnumerator Settle()
-            {
-                yield return updateManager.LoadSavedMasterDefinition();
-                settled = true;
-            }
-
-            CoroutineUtility.UtilityStartCoroutine(Settle());
-            Assert.True(EngineHost.RunUntil(() => settled, 5f));
-            AssetBundleManager.GetInstance().SetUpdateManager(updateManager);
+            WriteDefinition(Path.Combine(Streaming, "master_definition.json"), 3, new DateTime(2026, 1, 1));
+            LoadManager(out _);
 
             foreach (var template in new[] { UnitFactory.Load<GameObject>("Hero/hero01"), UnitFactory.Load<GameObject>("hero01.prefab", "units") })
             {
