@@ -28,17 +28,10 @@ namespace FennoDor.Tests
         [Fact]
         public void NumberControlStopsAtItsBoundsAndTurnsTextThatIsNoNumberIntoMiniValue()
         {
-            var root = new GameObject("Number");
-            root.SetActive(false);
-            var control = root.AddComponent<NumberControl>();
-            var input = Child(root, "Input").AddComponent<InputField>();
-            var add = Child(root, "Add").AddComponent<Button>();
-            var minus = Child(root, "Minus").AddComponent<Button>();
-            control.InputField = input;
-            control.AddButton = add;
-            control.MinusButton = minus;
-            control.MaxValue = 3;
-            root.SetActive(true);
+            var control = NewNumberControl(string.Empty, 3);
+            var input = control.InputField;
+            var add = control.AddButton;
+            var minus = control.MinusButton;
             var values = new List<int>();
             control.OnValueChanged = values.Add;
             Assert.Equal("0", input.text);
@@ -61,14 +54,8 @@ namespace FennoDor.Tests
         [Fact]
         public void SetValueThatLeavesTheTextAsItIsDoesNotSwallowTheNextEdit()
         {
-            var root = new GameObject("Number");
-            root.SetActive(false);
-            var control = root.AddComponent<NumberControl>();
-            var input = control.InputField = Child(root, "Input").AddComponent<InputField>();
-            control.AddButton = Child(root, "Add").AddComponent<Button>();
-            control.MinusButton = Child(root, "Minus").AddComponent<Button>();
-            input.text = "0";
-            root.SetActive(true);
+            var control = NewNumberControl("0", int.MaxValue);
+            var input = control.InputField;
             var values = new List<int>();
             control.OnValueChanged = values.Add;
 
@@ -181,6 +168,23 @@ namespace FennoDor.Tests
                 image.LoadImage("late.png");
                 Assert.True(EngineHost.RunUntil(() => image.GetComponent<Image>().sprite != null));
             }
+        }
+
+        /// <summary>
+        /// A NumberControl with its field and buttons, woken with the field's text and the maximum.
+        /// </summary>
+        private static NumberControl NewNumberControl(string text, int maxValue)
+        {
+            var root = new GameObject("Number");
+            root.SetActive(false);
+            var control = root.AddComponent<NumberControl>();
+            control.InputField = Child(root, "Input").AddComponent<InputField>();
+            control.AddButton = Child(root, "Add").AddComponent<Button>();
+            control.MinusButton = Child(root, "Minus").AddComponent<Button>();
+            control.InputField.text = text;
+            control.MaxValue = maxValue;
+            root.SetActive(true);
+            return control;
         }
 
         private static RemoteImage NewImage(string formatter)

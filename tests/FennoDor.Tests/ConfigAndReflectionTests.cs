@@ -81,12 +81,10 @@ namespace FennoDor.Tests
         {
             var root = new GameObject("Panel");
             var panel = root.AddComponent<Panel>();
-            var header = new GameObject("Header");
-            header.transform.SetParent(root.transform, false);
-            var title = new GameObject("Title").AddComponent<Text>();
-            title.transform.SetParent(header.transform, false);
-            new GameObject("Icon").transform.SetParent(root.transform, false);
-            new GameObject("Unmarked").AddComponent<Text>().transform.SetParent(root.transform, false);
+            var header = Child(root, "Header");
+            var title = Child(header, "Title").AddComponent<Text>();
+            Child(root, "Icon");
+            Child(root, "Unmarked").AddComponent<Text>();
 
             Assert.False(ReflectionUtility.AutoFindObject(panel));
             Assert.Same(header, panel.Header);
@@ -111,9 +109,8 @@ namespace FennoDor.Tests
         {
             var root = new GameObject("Badge");
             var badge = root.AddComponent<Badge>();
-            new GameObject("Title").AddComponent<Text>().transform.SetParent(root.transform, false);
-            var icon = new GameObject("Icon");
-            icon.transform.SetParent(root.transform, false);
+            Child(root, "Title").AddComponent<Text>();
+            var icon = Child(root, "Icon");
 
             Assert.True(ReflectionUtility.AutoBindObject(badge));
             Assert.Null(badge.Title);

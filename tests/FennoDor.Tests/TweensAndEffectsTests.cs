@@ -148,8 +148,7 @@ namespace FennoDor.Tests
             var go = new GameObject("Emitter");
             go.transform.position = new Vector3(100, 0, 0);
             go.SetActive(false);
-            var coin = new GameObject("Coin");
-            coin.transform.SetParent(go.transform, false);
+            var coin = Child(go, "Coin");
             var emitter = go.AddComponent<CoinEmitter>();
             emitter.Count = 3;
             emitter.Duration1 = 0.1f;
@@ -162,9 +161,7 @@ namespace FennoDor.Tests
 
         private static TweenScale Scale(GameObject parent, string name, float duration, float delay, Vector3 to)
         {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            var tween = go.AddComponent<TweenScale>();
+            var tween = Child(parent, name).AddComponent<TweenScale>();
             tween.duration = duration;
             tween.delay = delay;
             tween.from = Vector3.one;

@@ -26,8 +26,7 @@ namespace FennoDor.Tests
         public void UnitSortingOrderFollowsItsHeight()
         {
             var go = new GameObject("Unit");
-            var body = new GameObject("Body");
-            body.transform.SetParent(go.transform, false);
+            var body = Child(go, "Body");
             var renderer = body.AddComponent<Renderer>();
             var unit = go.AddComponent<UnitBase>();
 
