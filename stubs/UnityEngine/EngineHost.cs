@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): the player loop driven by the host (EngineHost),
-// game Time, and the by-name dispatch of lifecycle messages.
+// game Time, the main thread's synchronization context, and the by-name dispatch of lifecycle
+// messages.
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -10,6 +12,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         private static readonly ConcurrentQueue<Action> Posted = new ConcurrentQueue<Action>();
+        private static readonly SynchronizationContext MainThreadContext = new FrameContext();
 
         /// <summary>Game seconds per frame.</summary>
         public static float FrameDeltaTime = 1f / 60f;
@@ -28,52 +31,63 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: advance Time, run posted actions, Start pending components, Update, raise
-        /// the package stand-ins' update and FrameUpdate, resume coroutines.
+        /// the package stand-ins' update and FrameUpdate, resume coroutines. As in Unity, the frame
+        /// runs under the main thread's context, so async completions that capture it (WebClient's)
+        /// run on the main thread in a later frame.
         /// </summary>
         public static void RunFrame()
         {
-            Time.Advance(FrameDeltaTime);
-            while (Posted.TryDequeue(out var action))
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(MainThreadContext);
+            try
             {
-                Guard(action);
-            }
-
-            var behaviours = LiveBehaviours();
-            foreach (var behaviour in behaviours)
-            {
-                if (behaviour is MonoBehaviour script && behaviour._live && !script._started)
+                Time.Advance(FrameDeltaTime);
+                while (Posted.TryDequeue(out var action))
                 {
-                    script._started = true;
-                    Messages.Send(script, "Start");
-                }
-            }
-
-            foreach (var behaviour in behaviours)
-            {
-                if (!behaviour._live)
-                {
-                    continue;
+                    Guard(action);
                 }
 
-                if (behaviour is MonoBehaviour script && script._started)
+                var behaviours = LiveBehaviours();
+                foreach (var behaviour in behaviours)
                 {
-                    Messages.Send(script, "Update");
+                    if (behaviour is MonoBehaviour script && behaviour._live && !script._started)
+                    {
+                        script._started = true;
+                        Messages.Send(script, "Start");
+                    }
                 }
 
-                behaviour.EngineUpdate();
-            }
+                foreach (var behaviour in behaviours)
+                {
+                    if (!behaviour._live)
+                    {
+                        continue;
+                    }
 
-            foreach (var handler in PackageUpdate?.GetInvocationList() ?? Array.Empty<Delegate>())
+                    if (behaviour is MonoBehaviour script && script._started)
+                    {
+                        Messages.Send(script, "Update");
+                    }
+
+                    behaviour.EngineUpdate();
+                }
+
+                foreach (var handler in PackageUpdate?.GetInvocationList() ?? Array.Empty<Delegate>())
+                {
+                    Guard((Action)handler);
+                }
+
+                foreach (var handler in FrameUpdate?.GetInvocationList() ?? Array.Empty<Delegate>())
+                {
+                    Guard((Action)handler);
+                }
+
+                CoroutineScheduler.ResumeAll();
+            }
+            finally
             {
-                Guard((Action)handler);
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
-
-            foreach (var handler in FrameUpdate?.GetInvocationList() ?? Array.Empty<Delegate>())
-            {
-                Guard((Action)handler);
-            }
-
-            CoroutineScheduler.ResumeAll();
         }
 
         /// <summary>Runs frames (about 2 ms of real time apart) until done() or the real-time timeout; returns done().</summary>
@@ -155,6 +169,12 @@ namespace UnityEngine
             }
 
             return result;
+        }
+
+        /// <summary>The main thread's context: what is posted to it runs during the next frame.</summary>
+        private sealed class FrameContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) => EngineHost.Post(() => callback(state));
         }
 
         private static void Guard(Action action)
