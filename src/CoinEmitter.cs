@@ -62,7 +62,8 @@ public class CoinEmitter : MonoBehaviour
             Transform coin = Coins[i];
             coin.gameObject.SetActive(true);
 
-            Sequence s = DOTween.Sequence();
+            // The sequence carries the coin as its target, so Reset can kill it by the coin.
+            Sequence s = DOTween.Sequence().SetTarget(coin);
             // Coins fan out evenly across x from -Offset.x; with 10 coins and Offset.x 100, coin 5
             // lands at x 0 and coin 9 at x 80, never reaching +Offset.x.
             Vector3 posA = new Vector3(Mathf.Lerp(-Offset.x, Offset.x, (float)i/ Coins.Count), Height + UnityEngine.Random.Range(-Offset.y, Offset.y));
@@ -89,8 +90,8 @@ public class CoinEmitter : MonoBehaviour
     {
         for (int i = 0; i < Coins.Count; i++)
         {
-            // Kills tweens by coin target, so OnFinished is not raised for killed flights, and
-            // coins stay in their current active state.
+            // Kills each coin's flight by its target, so OnFinished is not raised for killed
+            // flights, and coins stay in their current active state.
             DOTween.Kill(Coins[i]);
             Coins[i].localPosition = Vector3.zero;
         }

@@ -16,7 +16,7 @@ public class Language
         { "Afrikaans", "af" },
         { "Arabic", "ar" },
         { "Bulgarian", "bg" },
-        { "Basque", "es" },
+        { "Basque", "eu" },
         { "Catalan", "ca" },
         { "Czech", "cs" },
         { "Danish", "da" },

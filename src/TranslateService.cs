@@ -49,8 +49,9 @@ public class TranslateService
     public void Translate(string orignalText, int startIndex, string language, object data,
         Action<string, object> callback)
     {
-        // A request is in flight exactly while _currentRequest is non-null.
-        if (_currentRequest == null)
+        // A request is in flight exactly while _currentRequest is non-null. A call from a result
+        // callback goes behind the requests already queued, which are sent after it returns.
+        if (_currentRequest == null && _tranlateQueue.Count == 0)
         {
             DoSend(new Context() {orignalText = orignalText, startIndex = startIndex, language = language, data = data, callback = callback});
         }

@@ -32,12 +32,15 @@ namespace DG.Tweening
             return Add(new Sequence());
         }
 
-        /// <summary>Kills the running tweens with the given target, and sequences holding one.</summary>
+        /// <summary>
+        /// Kills the running tweens with the given target. Tweens inside a sequence are the
+        /// sequence's, so only the sequence's own target reaches them.
+        /// </summary>
         public static void Kill(object target)
         {
             foreach (Tween t in _running)
             {
-                if (t.HasTarget(target))
+                if (ReferenceEquals(t.target, target))
                 {
                     t.killed = true;
                 }

@@ -43,12 +43,6 @@ namespace DG.Tweening
         /// </summary>
         internal abstract float Step(float dt);
 
-        /// <summary>Whether this tween, or a part of it, has the given target.</summary>
-        internal virtual bool HasTarget(object obj)
-        {
-            return ReferenceEquals(target, obj);
-        }
-
         internal float Finish(float leftover)
         {
             onUpdate?.Invoke();
@@ -136,18 +130,6 @@ namespace DG.Tweening
                 _index++;
             }
             return Finish(dt);
-        }
-
-        internal override bool HasTarget(object obj)
-        {
-            foreach (Tween part in _parts)
-            {
-                if (part.HasTarget(obj))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
     }
 }

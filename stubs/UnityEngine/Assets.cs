@@ -215,9 +215,16 @@ namespace UnityEngine
             return matches.Length == 0 ? null : new TextAsset(fileName, File.ReadAllBytes(matches[0])) as T;
         }
 
-        /// <summary>Frees an asset's data; the stand-in holds nothing beyond the object, so nothing happens.</summary>
+        /// <summary>
+        /// Frees an asset's data; the stand-in holds nothing beyond the object. As in the engine, a
+        /// GameObject or a component is no single asset and is refused with an error.
+        /// </summary>
         public static void UnloadAsset(Object assetToUnload)
         {
+            if (assetToUnload is GameObject || assetToUnload is Component)
+            {
+                Debug.LogError("UnloadAsset takes single assets, not GameObjects or components: " + assetToUnload.name);
+            }
         }
     }
 

@@ -196,6 +196,9 @@ namespace UnityEngine
 
         /// <summary>Smallest integer not below f.</summary>
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+
+        /// <summary>Largest integer not above f.</summary>
+        public static float Floor(float f) => (float)Math.Floor(f);
     }
 
     /// <summary>Random numbers.</summary>

@@ -129,6 +129,12 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>Keeps a serialized field out of the inspector.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
     /// <summary>Components of the given types are added first whenever this component is added.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute

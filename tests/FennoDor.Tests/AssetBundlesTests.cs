@@ -44,13 +44,28 @@ namespace FennoDor.Tests
         }
 
         [Fact]
-        public void TheManifestIsTheOneTheUpdateDownloadedNotTheBundledCopy()
+        public void TheManifestIsTheOneTheUpdateDownloadedUntilANewerBundledDefinitionBringsItsOwn()
         {
-            var manager = LoadManager(out _);
+            foreach (var (bundledOn, build) in new[] { (new DateTime(2026, 1, 1), "downloaded"), (new DateTime(2026, 9, 1), "bundled") })
+            {
+                WriteDefinition(Path.Combine(Streaming, "master_definition.json"), 3, bundledOn, ("shared", "s1"), ("changed", "c1"));
+                var manager = LoadManager(out _);
 
-            Assert.True(EngineHost.RunUntil(manager.LoadManifest().IsDone, 5f));
-            Assert.True(manager.TryGetLoadedAssetBundle("other", out var manifest, out _));
-            Assert.Equal("downloaded", TextOf(manifest.AssetBundle.LoadAsset<TextAsset>("build")));
+                Assert.True(EngineHost.RunUntil(manager.LoadManifest().IsDone, 5f));
+                Assert.True(manager.TryGetLoadedAssetBundle("other", out var manifest, out _));
+                Assert.Equal(build, TextOf(manifest.AssetBundle.LoadAsset<TextAsset>("build")));
+                manager.UnloadAssetBundle("other", true);
+            }
+        }
+
+        [Fact]
+        public void WithoutABundledDefinitionTheSavedOneIsLoadedAndItsAssetsAreReadFromPersistent()
+        {
+            File.Delete(Path.Combine(Streaming, "master_definition.json"));
+
+            LoadManager(out var updateManager);
+
+            Assert.Equal(PlatformUtility.GetFullPersistentDataPath(), updateManager.GetAssetRootPath("shared"));
         }
 
         [Fact]
@@ -76,6 +91,7 @@ namespace FennoDor.Tests
                 Assert.True(EngineHost.RunUntil(() => loaded.HasValue && failed.HasValue, 20f));
 
                 Assert.True(loaded);
+                Assert.True(loader.IsDone && missing.IsDone);
                 Assert.Equal("remote", TextOf(loader.GetBundle().LoadAsset<TextAsset>("greeting")));
                 Assert.True(manager.TryGetLoadedAssetBundle("remote", out _, out var error));
                 Assert.Null(error);
@@ -95,6 +111,7 @@ namespace FennoDor.Tests
             EngineHost.RunFrames(2);
 
             Assert.True(load.IsDone());
+            Assert.Equal(0f, load.Progress);
             Assert.Null(load.GetAsset());
             Assert.False(manager.TryGetLoadedAssetBundle("remote", out _, out var error));
             Assert.Contains(Path.Combine(AssetFolder, "remote"), error);

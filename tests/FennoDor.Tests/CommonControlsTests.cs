@@ -34,7 +34,7 @@ namespace FennoDor.Tests
             var minus = control.MinusButton;
             var values = new List<int>();
             control.OnValueChanged = values.Add;
-            Assert.Equal("0", input.text);
+            Assert.Equal("1", input.text);
 
             for (int i = 0; i < 4; i++)
                 add.onClick.Invoke();
@@ -45,7 +45,7 @@ namespace FennoDor.Tests
             input.text = "abc";
             Assert.Equal("1", input.text);
             input.text = "2";
-            Assert.Equal(new[] { 1, 2, 3, 2, 1, 1, 2 }, values);
+            Assert.Equal(new[] { 2, 3, 2, 1, 1, 2 }, values);
 
             var log = CaptureConsole(() => new GameObject("Bare").AddComponent<NumberControl>());
             Assert.Contains("InputField,AddButton,MinusButton must be set", log);
@@ -82,7 +82,7 @@ namespace FennoDor.Tests
             handler.OnPointerClick(new PointerEventData(EventSystem.current) { dragging = true, selectedObject = selected });
             Assert.Empty(first);
             handler.OnPointerClick(new PointerEventData(EventSystem.current) { selectedObject = selected });
-            Assert.Equal(new[] { selected }, first);
+            Assert.Equal(new[] { card }, first);
             Assert.Equal(1, second);
 
             PointClickHandler.RemoveHandler(card, onFirst);

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Threading;
 using FennoDor.Core.AssetManagement;
 using Stubs.Servers;
 using UnityEngine;
@@ -99,6 +101,35 @@ namespace FennoDor.Tests
             Assert.Equal(DownloadTaskStates.Aborted, task.TaskState);
             Assert.Equal("Aborted;", messages);
             Assert.Null(DownloadManager.GetInstance());
+        }
+
+        [Fact]
+        public void AWwwDownloadReportsItsBytesWhileTheServerHoldsTheRest()
+        {
+            using (var server = new StallingServer())
+            {
+                server.Start();
+                var task = new AssetDownloadTask(server.Url + "/slow.txt", null, false);
+                StartManager().AddTask(task);
+
+                Assert.True(EngineHost.RunUntil(() => task.BytesDownloaded == 5, 5f));
+                Assert.Equal(DownloadTaskStates.Downloading, task.TaskState);
+                server.Release.Set();
+            }
+        }
+
+        /// <summary>Sends the first 5 of 10 bytes, then holds the rest until released.</summary>
+        private sealed class StallingServer : LocalServer
+        {
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+
+            protected override void Handle(HttpListenerContext context)
+            {
+                context.Response.ContentLength64 = 10;
+                context.Response.OutputStream.Write(new byte[5], 0, 5);
+                context.Response.OutputStream.Flush();
+                Release.Wait(TimeSpan.FromSeconds(10));
+            }
         }
 
         private static DownloadManager StartManager()

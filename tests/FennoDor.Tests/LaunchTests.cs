@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using FennoDor.Core.AssetManagement;
 using UnityEngine;
@@ -60,6 +61,8 @@ namespace FennoDor.Tests
 
             Assert.True(launcher.IsFailed);
             Assert.Equal(Language.GetContent("app_config_download_failed"), launcher.StateText);
+            var update = (UpdateManager)typeof(GameLauncher).GetField("_updateManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(launcher);
+            Assert.True(EngineHost.RunUntil(() => !update.UpdateSavedMasterDefinition().MoveNext(), 5f));
             var saved = AssetDataModel.DeserializeFromFile<MasterDefinitionModel>(Path.Combine(AssetFolder, "saved_master_definition.json"));
             Assert.Equal("a1", saved.DataEntryDict["sample"].DataHash);
         }

@@ -56,6 +56,42 @@ namespace FennoDor.Tests
             Assert.Single(tool.DataEntries);
         }
 
+        [Fact]
+        public void LoadingAgainReplacesTheEntriesAndTwinEntriesFailTheSave()
+        {
+            var definition = new MasterDefinitionModel();
+            definition.DataEntryDict["base"] = Entry("base", "", "", 20);
+            AssetDataModel.SerializeDataToFile(definition, DefinitionPath);
+            var tool = ScriptableObject.CreateInstance<MasterDefToolModel>();
+
+            tool.LoadFormFile(DefinitionPath);
+            tool.LoadFormFile(DefinitionPath);
+            Assert.Single(tool.DataEntries);
+
+            tool.AddEntry();
+            tool.AddEntry();
+            var log = CaptureConsole(() => Assert.False(tool.SaveToFile(DefinitionPath)));
+            Assert.Contains("\"NewEntry\" is listed twice", log);
+            Assert.Single(AssetDataModel.DeserializeFromFile<MasterDefinitionModel>(DefinitionPath).DataEntryDict);
+        }
+
+        [Fact]
+        public void TheModelIsWrittenBetweenItsBeforeAndAfterHooks()
+        {
+            var json = AssetDataModel.SerializeData(new HookedModel());
+
+            Assert.Contains("\"State\": \"prepared\"", json);
+        }
+
+        private sealed class HookedModel : AssetDataModel
+        {
+            public string State { get; set; }
+
+            protected override void BeforeSerialized() => State = "prepared";
+
+            protected override void AfterSerialized() => State = null;
+        }
+
         private static RemoteDataEntry Entry(string name, string localFolder, string remoteFolder, long size)
         {
             return new RemoteDataEntry

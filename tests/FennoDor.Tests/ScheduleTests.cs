@@ -33,6 +33,13 @@ namespace FennoDor.Tests
             var manager = new GameObject("Schedule").AddComponent<ScheduleManager>();
             var now = DateTime.Now;
             manager.Init(now.AddSeconds(-6.5));
+            TimeSpanTask once = null;
+            once = new TimeSpanTask(TimeSpan.FromSeconds(1), () =>
+            {
+                _runs.Add("once by itself");
+                manager.RemoveTask(once.TaskId);
+            });
+            manager.AddTask(once);
             manager.AddTask(new TimeSpanTask(TimeSpan.FromSeconds(3), () => _runs.Add("3s")));
             manager.AddTask(new TimeSpanTask(TimeSpan.FromSeconds(4), () => _runs.Add("4s")));
             manager.AddTask(new StartTimeSpanTask(now.AddSeconds(-4.5), TimeSpan.FromSeconds(3), () => _runs.Add("own 3s")));
@@ -43,7 +50,26 @@ namespace FennoDor.Tests
 
             EngineHost.RunFrames(60);
 
-            Assert.Equal(new[] { "3s", "own 2s" }, _runs);
+            Assert.Equal(new[] { "once by itself", "3s", "own 2s" }, _runs);
+        }
+
+        [Fact]
+        public void PassesKeepToTheWholeSecondsOfGameTimeAtAnyFrameRate()
+        {
+            var manager = new GameObject("Schedule").AddComponent<ScheduleManager>();
+            manager.AddTask(new TimeSpanTask(TimeSpan.FromSeconds(1), () => _runs.Add("tick")));
+            var frameTime = EngineHost.FrameDeltaTime;
+            EngineHost.FrameDeltaTime = 0.03f;
+            try
+            {
+                EngineHost.RunFrames(1010);
+            }
+            finally
+            {
+                EngineHost.FrameDeltaTime = frameTime;
+            }
+
+            Assert.Equal(30, _runs.Count);
         }
     }
 }

@@ -31,11 +31,15 @@ namespace FennoDor.Tests
         [Fact]
         public void QueuedTranslationsAreAnsweredInOrderWithThePrefixKept()
         {
-            TranslateService.instance.Translate("Bob: hello there", 5, "fr", 1, Collect);
+            TranslateService.instance.Translate("Bob: hello there", 5, "fr", 1, (text, data) =>
+            {
+                Collect(text, data);
+                TranslateService.instance.Translate("see you", 0, "it", 3, Collect);
+            });
             TranslateService.instance.Translate("good night", 0, "de", 2, Collect);
 
-            Assert.True(EngineHost.RunUntil(() => _results.Count == 2, 10f));
-            Assert.Equal(new[] { "1=Bob: fr:hello there", "2=de:good night" }, _results);
+            Assert.True(EngineHost.RunUntil(() => _results.Count == 3, 10f));
+            Assert.Equal(new[] { "1=Bob: fr:hello there", "2=de:good night", "3=it:see you" }, _results);
         }
 
         [Fact]

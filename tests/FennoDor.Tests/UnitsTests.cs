@@ -130,7 +130,8 @@ namespace FennoDor.Tests
                 Assert.Equal(new[] { "start", "complete" }, events);
             }
 
-            UnitFactory.UnLoad("Hero/hero01");
+            var log = CaptureConsole(() => UnitFactory.UnLoad("Hero/hero01"));
+            Assert.DoesNotContain("Error", log);
             UnitFactory.UnLoad("hero01.prefab", "units");
         }
 

@@ -189,7 +189,8 @@ namespace FennoDor.Core.AssetManagement
 
         public override float Progress
         {
-            get { return _request.progress; }
+            // Zero until the bundle is loaded and the request exists.
+            get { return _request != null ? _request.progress : 0f; }
         }
 
 

@@ -34,8 +34,9 @@ namespace FennoDor.Core.AssetManagement
                                         {
                                                 TypeNameHandling = TypeNameHandling.None
                                         };
+            var jsonString = JsonConvert.SerializeObject(dataModel, Formatting.Indented, serializationSettings);
             dataModel.AfterSerialized();
-            return JsonConvert.SerializeObject(dataModel, Formatting.Indented, serializationSettings);
+            return jsonString;
         }
         /// <summary>
         /// A null model counts as success and writes nothing. Only IOException is caught and

@@ -297,7 +297,8 @@ public class DownloadManager
                 elapsedSeconds = (float)TimeSpan.FromTicks(elapsedTicks).TotalMilliseconds / 1000f;
 
                 downloadTask.BytesDownloaded = download.bytesDownloaded;
-                yield return download;
+                // One frame at a time, so the timeout and the bytes are checked while it runs.
+                yield return null;
             }
 
 
@@ -458,6 +459,8 @@ public class DownloadManager
 				task.OnTaskFinished();
 			}
 		}
+		// The client of a threaded task is used once, so it is released when its download ends.
+		(sender as WebClient)?.Dispose();
 	}
 
 	void DownloadCompletedCallback(object sender, DownloadDataCompletedEventArgs args)

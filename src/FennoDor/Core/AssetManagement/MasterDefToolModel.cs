@@ -21,19 +21,15 @@ namespace FennoDor.Core.AssetManagement
             public string RemoteSubFolder;
             public string LocalSubFolder;
             /// <summary>
-            /// The four fields above and DataType are serialized by Unity for display; the hash and
-            /// size below are not.
+            /// The four fields above and DataType are shown for display; the hash and size below are
+            /// serialized too but hidden, so they survive a reload of the asset.
             /// </summary>
             public bool IsRemote;
 
             //NOT FIELDS FOR VISUALISATION - START
-            [NonSerialized]
+            [HideInInspector]
             public string DataHash;
-            /// <summary>
-            /// Because these are NonSerialized, Unity does not keep them across a reload of the
-            /// asset, and SaveToFile then writes a null hash and zero size.
-            /// </summary>
-            [NonSerialized]
+            [HideInInspector]
             public long SizeInBytes;
             //NOT FIELDS FOR VISUALISATION - END
 
@@ -72,8 +68,7 @@ namespace FennoDor.Core.AssetManagement
                     return;
                 }
 
-                // Entries are appended, not replaced, so loading twice without clearing duplicates
-                // them.
+                // The entries of the file replace those already listed.
                 PopulateToolData();
             }
         }
@@ -127,13 +122,16 @@ namespace FennoDor.Core.AssetManagement
                     IsRemote = entry.IsRemote,
                 };
 
-                // Path.Combine throws on a null LocalSubFolder, which the check above allowed
-                // through.
-                var key = Path.Combine(entry.LocalSubFolder, entry.EntryName); //window is \ mac/linus is /
+                // A null LocalSubFolder, which the check above allowed through, counts as empty.
+                var key = Path.Combine(entry.LocalSubFolder ?? string.Empty, entry.EntryName); //window is \ mac/linus is /
                 key = key.TrimStart('/', '\\', ' '); //remove front '/'
-                // Add throws when two entries share a sub-folder and name, which aborts the save
-                // before anything is written.
-                newMasterDef.DataEntryDict.Add(key, newEntry);
+                // Two entries sharing a sub-folder and name abort the save before anything is
+                // written.
+                if (newMasterDef.DataEntryDict.TryAdd(key, newEntry) == false)
+                {
+                    Debug.LogErrorFormat("[MasterDefToolModel] Entry \"{0}\" is listed twice.", key);
+                    return false;
+                }
             }
 
             string serializedData = AssetDataModel.SerializeData(newMasterDef);
@@ -162,6 +160,7 @@ namespace FennoDor.Core.AssetManagement
         {
             if (MasterDef != null)
             {
+                DataEntries.Clear();
                 foreach (var entry in MasterDef.DataEntryDict)
                 {
                     MasterDefDataEntry entryModel = new MasterDefDataEntry();
@@ -180,8 +179,7 @@ namespace FennoDor.Core.AssetManagement
         [UnityEngine.ContextMenu("AddEntry")]
         public void AddEntry()
         {
-            // The placeholder hash "n/a" is kept only in memory, because DataHash is
-            // NonSerialized.
+            // The placeholder hash "n/a" is saved until the real hash is filled in.
             MasterDefDataEntry entry = new MasterDefDataEntry()
             {
                 EntryName = "NewEntry",

@@ -142,14 +142,11 @@ namespace FennoDor.Core.AssetManagement
         }
 
         /// <summary>
-        /// Clears the current download task and reports the download result
+        /// Reports the download result. The finished task is kept, so IsDone and Progress go on
+        /// reading its end state.
         /// </summary>
         public void OnDownloaded(bool success)
         {
-            // Progress reads 0 and IsDone reads false once the task is cleared, even after a
-            // success.
-            _curTask = null;
-
             OnCompleted.SafeInvoke(success);
         }
 

@@ -26,8 +26,8 @@ namespace FennoDor.Core.AssetManagement
 
         private string _clientVersion;
         /// <summary>
-        /// Keyed by download source URI; holds only the tasks that have not yet finished
-        /// successfully. UpdateSavedMasterDefinition waits until it is empty.
+        /// Keyed by download source URI; holds only the tasks that have not yet finished.
+        /// UpdateSavedMasterDefinition waits until it is empty.
         /// </summary>
         private readonly Dictionary<string, string> _downloadTaskNameDict = new Dictionary<string, string>();
         /// <summary>
@@ -45,6 +45,11 @@ namespace FennoDor.Core.AssetManagement
         /// definition.
         /// </summary>
         private bool _serverHaveNewVersion = true;
+        /// <summary>
+        /// Set when an asset download fails, so the saved definition keeps describing the files
+        /// that are there.
+        /// </summary>
+        private bool _assetDownloadFailed;
 
         private readonly string _sourceURI;
         private readonly string _targetURI;
@@ -72,7 +77,7 @@ namespace FennoDor.Core.AssetManagement
         {
             get
             {
-                // Byte-based progress is used only while tasks exist; every other state reports a
+                // Byte-based progress is used only while downloading; every other state reports a
                 // random value between 0.9 and 0.99 instead of a measured one.
                 if (CurrentState == AssetUpdateState.DownloadAssets || CurrentState == AssetUpdateState.DownloadManifest)
                 {
@@ -81,9 +86,9 @@ namespace FennoDor.Core.AssetManagement
                     var alreadyDownloadSize = downloadList.Sum(i => i.BytesDownloaded);
                     var totalSize = downloadList.Sum(i => i.TotalBytesToReceive);
 
-                    // With no tasks, or all sizes zero, this is 0/0 and returns NaN. Example: 30
-                    // of 120 bytes gives 0.25.
-                    return (float)alreadyDownloadSize / (float)totalSize;
+                    // With no tasks, or all sizes zero, this is 0. Example: 30 of 120 bytes gives
+                    // 0.25.
+                    return totalSize == 0 ? 0f : (float)alreadyDownloadSize / (float)totalSize;
                 }
                 else
                 {
@@ -145,9 +150,8 @@ namespace FennoDor.Core.AssetManagement
             string saveURI = PlatformUtility.GetFullManifestLocalURI();
             Debug.Log("[UpdateManager]========Find PersistanceData folder=========="+saveURI);
             // An existing persistent copy means the copy has already been made, so the streaming
-            // manifest is not read again, even if it is newer. The newer-streaming branch in
-            // LoadSavedMasterDefinition therefore copies entries but keeps the old manifest when
-            // one exists.
+            // manifest is not read again. The newer-streaming branch in LoadSavedMasterDefinition
+            // deletes the copy first, so its manifest is copied with its entries.
             if(File.Exists(saveURI))
             {
                 //Persistance DataPath中本地资源存在，代表已经执行过一次拷贝，无需继续拷贝
@@ -158,7 +162,7 @@ namespace FennoDor.Core.AssetManagement
             //如果加载失败，则改为从StreamingAssetData路径中进行加载
             string realURI = PlatformUtility.GetWWWStreamingAssetPath() + Path.AltDirectorySeparatorChar + PlatformUtility.PlatformName;
             Debug.Log("[UpdateManager]========Find In StreamingAssets folder=========="+realURI);
-            WWW www = new WWW(realURI);
+            using WWW www = new WWW(realURI);
             yield return www;
 
             // Cannot find assetbundle manifest in either persistent path or streaming path
@@ -263,15 +267,16 @@ namespace FennoDor.Core.AssetManagement
                 
                 // Streaming content wins when its version is higher, or when the version is equal
                 // and its timestamp is later. Example: streaming 3 against saved 2 copies; 2
-                // against 3 keeps the saved data.
-                if ( _streamingMasterDef.Version > _savedMasterDef.Version ||
-                    (_streamingMasterDef.Version == _savedMasterDef.Version  && _streamingMasterDef.TimeStamp.CompareTo(_savedMasterDef.TimeStamp) > 0))
+                // against 3 keeps the saved data, as does a missing streaming definition.
+                if (_streamingMasterDef != null && ( _streamingMasterDef.Version > _savedMasterDef.Version ||
+                    (_streamingMasterDef.Version == _savedMasterDef.Version  && _streamingMasterDef.TimeStamp.CompareTo(_savedMasterDef.TimeStamp) > 0)))
                 {
                     Debug.Log("[UpdateManager] streaming version is new copy");
                     //如果streaming版本更新或者file更新，则执行文件覆盖
                     yield return CopyFileFromStreamingFolder();
                     
                     //资源数据文件也重新拷贝加载
+                    File.Delete(PlatformUtility.GetFullManifestLocalURI());
                     yield return LoadLocalManifest();
 
                     //写入最新的MD数据
@@ -293,8 +298,9 @@ namespace FennoDor.Core.AssetManagement
             }
             
             // Re-read from disk after a possible rewrite, so the in-memory copy always matches the
-            // file.
-            _savedMasterDef = AssetDataModel.DeserializeFromFile<MasterDefinitionModel>(_savedURI);
+            // file. With neither a saved nor a streaming definition there is no file, and no saved
+            // definition.
+            _savedMasterDef = File.Exists(_savedURI) ? AssetDataModel.DeserializeFromFile<MasterDefinitionModel>(_savedURI) : null;
             if(_savedMasterDef != null)
             {
                 Debug.Log("[UpdateManager]======Update new Saved MD:"+_savedMasterDef.TimeStamp+"|"+_savedMasterDef.Version);
@@ -314,7 +320,7 @@ namespace FennoDor.Core.AssetManagement
              _streamingMasterDef = null;
 
 		    Debug.Log("[UpdateManager]========"+"LoadStreamingMasterDefinition=========="+_streamingURI);
-			WWW www = new WWW(_streamingURI);
+			using WWW www = new WWW(_streamingURI);
             yield return www;
 
             // 判断前置条件
@@ -366,7 +372,7 @@ namespace FennoDor.Core.AssetManagement
 
 				string fromPath = Path.Combine(streamingFolder, entryPath);
 
-                WWW www = new WWW(fromPath);
+                using WWW www = new WWW(fromPath);
 				yield return www;
 
 				if (!string.IsNullOrEmpty(www.error))
@@ -418,6 +424,7 @@ namespace FennoDor.Core.AssetManagement
             // an earlier run.
             _downloadTaskNameDict.Clear();
             _downloadTask.Clear();
+            _assetDownloadFailed = false;
             _state = AssetUpdateState.CompareAssetVersion;
 
             // 判断是否已经存在SavedMD，如果不存在，则按下载的MD更新全部非remote资源
@@ -620,6 +627,9 @@ namespace FennoDor.Core.AssetManagement
                 yield return null;
             }
 
+            if (_assetDownloadFailed)
+                yield break;
+
             if(_serverHaveNewVersion)
             {
 				// The downloaded definition is adopted only when the server timestamp was newer.
@@ -760,6 +770,10 @@ namespace FennoDor.Core.AssetManagement
                 else if (args is AssetDownloadTask.TaskEventArgs errorTaskEventArgs)
                 {
                     Debug.LogError("[UpdateManager] Failed to download asset. Error = |" + errorTaskEventArgs.Guid + "|" + errorTaskEventArgs.ErrorMessage);
+                    // The task is no longer waited for, and the saved definition is kept.
+                    if (sender is AssetDownloadTask task)
+                        _downloadTaskNameDict.Remove(task.SourceURI);
+                    _assetDownloadFailed = true;
                     ErrorNeedRestart.SafeInvoke();
                 }
             }
@@ -782,9 +796,9 @@ namespace FennoDor.Core.AssetManagement
 			}
             //判断Streaming是否不存在,如果不存在，则也转为PersistanceDataPath访问
             RemoteDataEntry streamingEntry;
-            // Assets known to the saved definition but absent from the bundled one exist only in
-            // persistent storage.
-            if (!_streamingMasterDef.DataEntryDict.TryGetValue(assetbundleName, out streamingEntry))
+            // Assets known to the saved definition but absent from the bundled one, or with no
+            // bundled definition at all, exist only in persistent storage.
+            if (_streamingMasterDef == null || !_streamingMasterDef.DataEntryDict.TryGetValue(assetbundleName, out streamingEntry))
             {
                 return PlatformUtility.GetFullPersistentDataPath();
             }            

@@ -73,11 +73,16 @@ namespace FennoDor.Core.GameUI
                 if (mInit != null && !mInitInvoking)
                 {
                     mInitInvoking = true;
-                    // The flag is reset only on a normal return. If the script throws, later calls
-                    // skip the script and use the base method.
-                    var result = (bool)appdomain.Invoke(mInit, instance, go);
-                    mInitInvoking = false;
-                    return result;
+                    // The flag is reset on every return, so a script that threw is still called
+                    // next time.
+                    try
+                    {
+                        return (bool)appdomain.Invoke(mInit, instance, go);
+                    }
+                    finally
+                    {
+                        mInitInvoking = false;
+                    }
                 }
 
                 return base.Init(go);

@@ -27,18 +27,19 @@ namespace FennoDor.Core.Schedule
         private float _lastTime = 0;
         private void Update()
         {
-            // Tasks with whole-second spans get one check per second, since checks run only after
-            // a second has passed since the last pass.
+            // Tasks with whole-second spans get one check per second: a pass runs once the next
+            // whole second of Time.time is reached, so late frames do not push later passes back.
             if (Time.time - _lastTime < 1.0f) return;
-            for (int i = 0; i < _taskList.Count; ++i)
+            // The pass walks a copy, so a task that adds or removes tasks while it runs shifts
+            // nothing; a task removed during the pass is not run.
+            foreach (var task in _taskList.ToArray())
             {
-                if (_taskList[i].IsTimeToRun(DateTime.Now - _firstGameTime))
+                if (_taskList.Contains(task) && task.IsTimeToRun(DateTime.Now - _firstGameTime))
                 {
-                    _taskList[i].Execute();
-                    // One-shot tasks are removed after their first run. Removal is deferred to the
-                    // second loop so indexes stay valid while iterating.
-                    if (!_taskList[i].IsRepeat)
-                        _clearList.Add(_taskList[i]);
+                    task.Execute();
+                    // One-shot tasks are removed after their first run, in the second loop.
+                    if (!task.IsRepeat)
+                        _clearList.Add(task);
                 }
             }
 
@@ -46,7 +47,7 @@ namespace FennoDor.Core.Schedule
             {
                 _taskList.Remove(_clearList[i]);
             }
-            _lastTime = Time.time;
+            _lastTime = Mathf.Floor(Time.time);
         }
 
         private void OnDestroy()

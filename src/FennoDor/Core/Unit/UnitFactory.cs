@@ -42,10 +42,14 @@ namespace FennoDor.Core.Unit
             if (PrefabDictionary.TryGetValue(key, out loadAsset))
             {
                 // Removed from the cache first so later Load calls reload. A bundle is unloaded
-                // with false, so objects already loaded from it are kept.
+                // with false, so objects already loaded from it are kept. A prefab from Resources
+                // can't be unloaded on its own; once dropped here it goes with the unused assets.
                 PrefabDictionary.Remove(key);
                 if (string.IsNullOrEmpty(assetbundleName))
-                    Resources.UnloadAsset(loadAsset);
+                {
+                    if (!(loadAsset is GameObject))
+                        Resources.UnloadAsset(loadAsset);
+                }
                 else
                     AssetBundleManager.GetInstance().UnloadAssetBundle(assetbundleName, false);
             }

@@ -76,10 +76,11 @@ namespace FennoDor.Core.Utils
             XmlSerializer serializer = new XmlSerializer(obj.GetType(), overrides, null, root, string.Empty);
             // Passing false overwrites any existing file. UTF8Encoding() writes the file without a
             // byte-order mark.
-            StreamWriter textWriter = new StreamWriter(filePath, false, new UTF8Encoding());
-
-            serializer.Serialize(textWriter, obj);
-            textWriter.Close();
+            // The writer is closed even when Serialize throws.
+            using (StreamWriter textWriter = new StreamWriter(filePath, false, new UTF8Encoding()))
+            {
+                serializer.Serialize(textWriter, obj);
+            }
         }
     }
 }

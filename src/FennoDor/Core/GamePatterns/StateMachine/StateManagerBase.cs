@@ -128,8 +128,9 @@ namespace FennoDor.Core.GamePatterns.StateMachine
             }
 
             var transition = new StateTransition(CurrentState.StateType, stateCommand);
-            // An unregistered pair is logged and returns null, so MoveTo keeps the current state.
-            if (!_transitions.TryGetValue(transition, out var state)) {
+            // An unregistered pair, or none registered yet, is logged and returns null, so MoveTo
+            // keeps the current state.
+            if (_transitions == null || !_transitions.TryGetValue(transition, out var state)) {
                 Debug.LogError("Invalid transition: " + CurrentState + " -> " + stateCommand);
                 return null;
             }

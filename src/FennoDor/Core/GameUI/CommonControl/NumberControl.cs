@@ -38,7 +38,7 @@ namespace FennoDor.Core.GameUI.CommonControl
             InputField.onValueChanged.AddListener(OnValueChangedInternal);
             AddButton.onClick.AddListener(OnAdd);
             MinusButton.onClick.AddListener(OnMinus);
-            _txtValue = 0;
+            _txtValue = MiniValue;
             SetValue(_txtValue);
         }
 

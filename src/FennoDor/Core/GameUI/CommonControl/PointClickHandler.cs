@@ -14,7 +14,7 @@ namespace FennoDor.Core.GameUI.CommonControl
         {
             // A pointer release that ends a drag is not treated as a click.
             if (eventData.dragging) return;
-            OnClick.SafeInvoke(eventData.selectedObject);
+            OnClick.SafeInvoke(gameObject);
         }
 
         /// <summary>

@@ -75,7 +75,8 @@ namespace FennoDor.Core.GameUI.CommonControl
                             // pixels per unit.
                             var sprite = Sprite.Create(img, new Rect(0, 0, img.width, img.height), new Vector2(0.5f, 0.5f), 100);
                             GetComponent<Image>().sprite = sprite;
-                            _cache.Add(uri, sprite);
+                            // Another load of the same image may have cached it meanwhile.
+                            _cache[uri] = sprite;
                         }
                         else
                         {
