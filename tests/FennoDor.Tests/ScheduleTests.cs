@@ -33,13 +33,13 @@ namespace FennoDor.Tests
             var manager = new GameObject("Schedule").AddComponent<ScheduleManager>();
             var now = DateTime.Now;
             manager.Init(now.AddSeconds(-6.5));
-            TimeSpanTask once = null;
-            once = new TimeSpanTask(TimeSpan.FromSeconds(1), () =>
+            TimeSpanTask leaving = null;
+            leaving = new TimeSpanTask(TimeSpan.FromSeconds(1), () =>
             {
-                _runs.Add("once by itself");
-                manager.RemoveTask(once.TaskId);
+                _runs.Add("leaves");
+                manager.RemoveTask(leaving.TaskId);
             });
-            manager.AddTask(once);
+            manager.AddTask(leaving);
             manager.AddTask(new TimeSpanTask(TimeSpan.FromSeconds(3), () => _runs.Add("3s")));
             manager.AddTask(new TimeSpanTask(TimeSpan.FromSeconds(4), () => _runs.Add("4s")));
             manager.AddTask(new StartTimeSpanTask(now.AddSeconds(-4.5), TimeSpan.FromSeconds(3), () => _runs.Add("own 3s")));
@@ -50,7 +50,7 @@ namespace FennoDor.Tests
 
             EngineHost.RunFrames(60);
 
-            Assert.Equal(new[] { "once by itself", "3s", "own 2s" }, _runs);
+            Assert.Equal(new[] { "leaves", "3s", "own 2s" }, _runs);
         }
 
         [Fact]
