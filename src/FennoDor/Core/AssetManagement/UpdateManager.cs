@@ -45,11 +45,6 @@ namespace FennoDor.Core.AssetManagement
         /// definition.
         /// </summary>
         private bool _serverHaveNewVersion = true;
-        /// <summary>
-        /// Set when an asset download fails, so the saved definition keeps describing the files
-        /// that are there.
-        /// </summary>
-        private bool _assetDownloadFailed;
 
         private readonly string _sourceURI;
         private readonly string _targetURI;
@@ -424,7 +419,6 @@ namespace FennoDor.Core.AssetManagement
             // an earlier run.
             _downloadTaskNameDict.Clear();
             _downloadTask.Clear();
-            _assetDownloadFailed = false;
             _state = AssetUpdateState.CompareAssetVersion;
 
             // 判断是否已经存在SavedMD，如果不存在，则按下载的MD更新全部非remote资源
@@ -627,7 +621,9 @@ namespace FennoDor.Core.AssetManagement
                 yield return null;
             }
 
-            if (_assetDownloadFailed)
+            // After a failed asset download the saved definition keeps describing the files that
+            // are there.
+            if (_downloadTask.Values.Any(task => task.TaskState != DownloadTaskStates.Succeeded))
                 yield break;
 
             if(_serverHaveNewVersion)
@@ -773,7 +769,6 @@ namespace FennoDor.Core.AssetManagement
                     // The task is no longer waited for, and the saved definition is kept.
                     if (sender is AssetDownloadTask task)
                         _downloadTaskNameDict.Remove(task.SourceURI);
-                    _assetDownloadFailed = true;
                     ErrorNeedRestart.SafeInvoke();
                 }
             }
