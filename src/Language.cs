@@ -109,27 +109,27 @@ public class Language
     /// <returns></returns>
     public static string GetProcessedText(string str, bool withoutCheck = false)
     {
-        string _processedStr = null;
+        string processedStr = null;
         // Null or empty input skips the cache and returns null, even for an empty string.
-        if (!string.IsNullOrEmpty(str) && !_needProcessKeyCacheDic.TryGetValue(str, out _processedStr))
+        if (!string.IsNullOrEmpty(str) && !_needProcessKeyCacheDic.TryGetValue(str, out processedStr))
         {
             // With withoutCheck the first and last characters are stripped without checking that
             // they are '@'. Example: "@title@" looks up the key "title".
             if (withoutCheck || IsKeyPattern(str))
             {
                 // Remove '@'
-                _processedStr = GetContent(str.Substring(1, str.Length - 2));
+                processedStr = GetContent(str.Substring(1, str.Length - 2));
             }
             else
             {
-                _processedStr = str;
+                processedStr = str;
             }
 
             // Cached so later calls skip the regex and the table lookup.
-            _needProcessKeyCacheDic.Add(str, _processedStr);
+            _needProcessKeyCacheDic.Add(str, processedStr);
         }
 
-        return _processedStr;
+        return processedStr;
     }
 
     /// <summary>

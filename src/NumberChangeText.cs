@@ -17,9 +17,9 @@ public class NumberChangeText : MonoBehaviour
             if (Target == null) return;
             if (!float.TryParse(Target.text, out _old)) _old = 0;
             Target.DOKill();
-            var x = DOTween.To(() => _number, (n) => _number = n, 
+            var tween = DOTween.To(() => _number, (n) => _number = n, 
                 value, Duration).SetTarget(Target);
-            x.onUpdate = (() =>
+            tween.onUpdate = (() =>
             {
                 Target.text = ((int)_number).ToString();
             });

@@ -11,8 +11,8 @@ namespace Assets.FennoDor.GameAction
         /// Branch taken when CheckCondition returns true; SetTrueAction must be called before
         /// Execute or the true path throws on a null action.
         /// </summary>
-        private LinkNodeAction _actionA;
-        private LinkNodeAction _actionB;
+        private LinkNodeAction _trueAction;
+        private LinkNodeAction _falseAction;
         /// <summary>
         /// Chosen branch, set only in Execute; until then IsComplete is false and GetNextAction
         /// returns null.
@@ -30,14 +30,14 @@ namespace Assets.FennoDor.GameAction
 
         public T SetTrueAction<T>(T action) where T : LinkNodeAction
         {
-            _actionA = action;
-            return _actionA as T;
+            _trueAction = action;
+            return _trueAction as T;
         }
 
         public T SetFalseAction<T>(T action) where T : LinkNodeAction
         {
-            _actionB = action;
-            return _actionB as T;
+            _falseAction = action;
+            return _falseAction as T;
         }
 
         public override bool IsComplete()
@@ -50,7 +50,7 @@ namespace Assets.FennoDor.GameAction
             // The condition is evaluated once per Execute, not on every update, so later changes
             // do not switch branches.
             var flag = CheckCondition();
-            _selectAction = flag ? _actionA : _actionB;
+            _selectAction = flag ? _trueAction : _falseAction;
             _selectAction.Execute();
         }
 

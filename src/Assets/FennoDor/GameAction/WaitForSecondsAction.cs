@@ -7,7 +7,7 @@ namespace Assets.FennoDor.GameAction
     /// </summary>
     public class WaitForSecondsAction : LinkNodeAction
     {
-        private readonly float _durations;
+        private readonly float _duration;
         /// <summary>
         /// -1 means not started or already finished; OnUpdate ignores negative values.
         /// </summary>
@@ -15,12 +15,12 @@ namespace Assets.FennoDor.GameAction
 
         public WaitForSecondsAction(float waitSeconds)
         {
-            _durations = waitSeconds;
+            _duration = waitSeconds;
         }
 
         public override void Execute()
         {
-            _leftScconds = _durations;
+            _leftScconds = _duration;
         }
 
         public override void OnUpdate()

@@ -18,8 +18,8 @@ public class DownloadManager
     private const float TimeoutDuration = 60f;
 
     static DownloadManager _instance = null;
-    private static readonly Dictionary<string, byte[]> UrItoDownloadedDataTable = new Dictionary<string, byte[]>();
-    private static readonly Dictionary<string, string> UrItoErrorMessageTable = new Dictionary<string, string>();
+    private static readonly Dictionary<string, byte[]> UriToDownloadedDataTable = new Dictionary<string, byte[]>();
+    private static readonly Dictionary<string, string> UriToErrorMessageTable = new Dictionary<string, string>();
 
     private readonly List<FennoDor.Core.AssetManagement.TaskBase> _downloadTasks = new List<FennoDor.Core.AssetManagement.TaskBase>();
 
@@ -201,13 +201,13 @@ public class DownloadManager
     /// </summary>
     public byte[] GetDownloadedAssetData(string sourceURI, out string errorMessage)
     {
-        if (UrItoErrorMessageTable.TryGetValue(sourceURI, out errorMessage))
+        if (UriToErrorMessageTable.TryGetValue(sourceURI, out errorMessage))
         {
             return null;
         }
 
         byte[] data = null;
-        UrItoDownloadedDataTable.TryGetValue(sourceURI, out data);
+        UriToDownloadedDataTable.TryGetValue(sourceURI, out data);
 
         return data;
     }
@@ -220,15 +220,15 @@ public class DownloadManager
     /// </summary>
     public void ClearDownloadedDataCache(string sourceURI)
     {
-        if (UrItoErrorMessageTable.ContainsKey(sourceURI))
+        if (UriToErrorMessageTable.ContainsKey(sourceURI))
         {
-            UrItoErrorMessageTable.Remove(sourceURI);
+            UriToErrorMessageTable.Remove(sourceURI);
             return;
         }
 
-        if (UrItoDownloadedDataTable.ContainsKey(sourceURI))
+        if (UriToDownloadedDataTable.ContainsKey(sourceURI))
         {
-            UrItoDownloadedDataTable.Remove(sourceURI);
+            UriToDownloadedDataTable.Remove(sourceURI);
         }
     }
 
@@ -312,7 +312,7 @@ public class DownloadManager
                     downloadTask.SourceURI, 
                     download.error);
 
-                UrItoErrorMessageTable[downloadTask.SourceURI] = download.error;
+                UriToErrorMessageTable[downloadTask.SourceURI] = download.error;
                 downloadTask.TaskState = FennoDor.Core.AssetManagement.DownloadTaskStates.Failed;
                 downloadTask.OnTaskFinished();
             }
@@ -322,7 +322,7 @@ public class DownloadManager
                     FennoDor.Core.Utils.OutputCategory.AssetManagement,
                     "Download task \"{0}\" timed out", downloadTask.SourceURI);
 
-                UrItoErrorMessageTable[downloadTask.SourceURI] = "Timed Out";
+                UriToErrorMessageTable[downloadTask.SourceURI] = "Timed Out";
                 downloadTask.TaskState = FennoDor.Core.AssetManagement.DownloadTaskStates.Timeout;
                 downloadTask.OnTaskFinished();
             }
@@ -334,7 +334,7 @@ public class DownloadManager
 
 
                 // On this path the bytes are kept in memory only. Nothing is written to TargetURI.
-                UrItoDownloadedDataTable[downloadTask.SourceURI] = download.bytes;
+                UriToDownloadedDataTable[downloadTask.SourceURI] = download.bytes;
                 downloadTask.TaskState = FennoDor.Core.AssetManagement.DownloadTaskStates.Succeeded;
                 downloadTask.OnTaskFinished();
             }
@@ -442,7 +442,7 @@ public class DownloadManager
 
                 // The full exception text, not just the message, is stored as the error for the
                 // source URI.
-                UrItoErrorMessageTable[task.SourceURI] = args.Error.ToString();
+                UriToErrorMessageTable[task.SourceURI] = args.Error.ToString();
 				task.OnTaskFinished();
 			}
 			else
@@ -496,7 +496,7 @@ public class DownloadManager
 					task.TaskState = FennoDor.Core.AssetManagement.DownloadTaskStates.Failed;
 				}
 
-                UrItoErrorMessageTable[task.SourceURI] = args.Error.ToString();
+                UriToErrorMessageTable[task.SourceURI] = args.Error.ToString();
 				task.OnTaskFinished();
 			}
 			else
@@ -510,7 +510,7 @@ public class DownloadManager
                 // taken from the result length.
                 task.BytesDownloaded = args.Result.Length;
 
-                UrItoDownloadedDataTable[task.SourceURI] = args.Result;
+                UriToDownloadedDataTable[task.SourceURI] = args.Result;
                 task.TaskState = FennoDor.Core.AssetManagement.DownloadTaskStates.Succeeded;
 				task.OnTaskFinished();
 			}

@@ -42,7 +42,7 @@ namespace FennoDor.Core.Utils {
 		/// </summary>
 		public static bool AutoFindObject(MonoBehaviour obj) {
 			FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-			bool _allGood = true;
+			bool allGood = true;
 			foreach (var field in fields) {
 				object[] att = field.GetCustomAttributes(typeof(AutoFindAttribute), false);
 				if (att.Length <= 0) 
@@ -71,11 +71,11 @@ namespace FennoDor.Core.Utils {
                 // makes the result false.
                 if (field.GetValue(obj) == null)
                 {
-                    _allGood = false;
+                    allGood = false;
                 }
 
 			}
-			return _allGood;
+			return allGood;
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace FennoDor.Core.Utils {
 		/// </summary>
 		public static bool AutoBindObject(MonoBehaviour obj) {
 			FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-			bool _allGood = true;
+			bool allGood = true;
 			foreach (var field in fields) {
 				object[] att = field.GetCustomAttributes(typeof(AutoBindAttribute), false);
 				if (att.Length <= 0) 
@@ -103,11 +103,11 @@ namespace FennoDor.Core.Utils {
 				}
 
                 if (field.GetValue(obj) == null) {
-                    _allGood = false;
+                    allGood = false;
 				}
 
 			}
-			return _allGood;
+			return allGood;
 		}
 
         /// <summary>

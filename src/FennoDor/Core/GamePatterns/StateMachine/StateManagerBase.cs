@@ -72,12 +72,12 @@ namespace FennoDor.Core.GamePatterns.StateMachine
             // Keyed by (from state, command); setting the same pair again overwrites the target
             // state.
             _transitions ??= new Dictionary<StateTransition, TStateType>();
-            var transaction = new StateTransition(fromState, transCommand);
-            if (_transitions.ContainsKey(transaction)) {
-                _transitions[transaction] = toState;
+            var transition = new StateTransition(fromState, transCommand);
+            if (_transitions.ContainsKey(transition)) {
+                _transitions[transition] = toState;
             }
             else {
-                _transitions.Add(transaction, toState);
+                _transitions.Add(transition, toState);
             }
         }
 
