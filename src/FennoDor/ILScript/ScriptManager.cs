@@ -82,8 +82,7 @@ namespace FennoDor.ILScript
         {
             if (_appDomain != null)
             {
-                var t = _appDomain.Instantiate<T>(className);
-                return t;
+                return _appDomain.Instantiate<T>(className);
             }
             else
             {

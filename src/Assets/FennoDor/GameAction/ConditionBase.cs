@@ -49,8 +49,7 @@ namespace Assets.FennoDor.GameAction
         {
             // The condition is evaluated once per Execute, not on every update, so later changes
             // do not switch branches.
-            var flag = CheckCondition();
-            _selectAction = flag ? _trueAction : _falseAction;
+            _selectAction = CheckCondition() ? _trueAction : _falseAction;
             _selectAction.Execute();
         }
 

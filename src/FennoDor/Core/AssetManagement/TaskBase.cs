@@ -1,4 +1,5 @@
 using System;
+using FennoDor.Core.Utils;
 
 namespace FennoDor.Core.AssetManagement
 {
@@ -39,7 +40,7 @@ namespace FennoDor.Core.AssetManagement
 
         public virtual string GetGUID()
         {
-            return "00000000-0000-0000-0000-000000000000";
+            return StringExtensions.EmptyGUID;
         }
         #endregion Methods
 

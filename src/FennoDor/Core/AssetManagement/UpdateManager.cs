@@ -83,7 +83,7 @@ namespace FennoDor.Core.AssetManagement
 
                     // With no tasks, or all sizes zero, this is 0. Example: 30 of 120 bytes gives
                     // 0.25.
-                    return totalSize == 0 ? 0f : (float)alreadyDownloadSize / (float)totalSize;
+                    return totalSize == 0 ? 0f : (float)alreadyDownloadSize / totalSize;
                 }
                 else
                 {
