@@ -140,18 +140,18 @@ namespace FennoDor.Core.AssetManagement
         /// <summary>
         /// 取数据的hash值
         /// </summary>
-        public bool TryGetDataHash(string dataKey, out string version)
+        public bool TryGetDataHash(string dataKey, out string dataHash)
         {
             RemoteDataEntry dataEntry;
             if (DataEntryDict.TryGetValue(dataKey, out dataEntry))
             {
-                version = dataEntry.DataHash;
+                dataHash = dataEntry.DataHash;
                 return true;
             }
 
             // On a miss the out value is empty, so callers must check the return value rather than
             // test the hash.
-            version = string.Empty;
+            dataHash = string.Empty;
 
             return false;
         }

@@ -35,7 +35,7 @@ namespace FennoDor.Core.AssetManagement
         /// finished and pending tasks alike. Two entries with the same remote URI would make Add
         /// throw.
         /// </summary>
-        private readonly Dictionary<string, AssetDownloadTask> _downloadTask = new Dictionary<string, AssetDownloadTask>();
+        private readonly Dictionary<string, AssetDownloadTask> _downloadTasks = new Dictionary<string, AssetDownloadTask>();
 
         private MasterDefinitionModel _downloadedMasterDef, _savedMasterDef, _streamingMasterDef;
         private bool _assetBundleManifestDownloaded;
@@ -77,7 +77,7 @@ namespace FennoDor.Core.AssetManagement
                 if (CurrentState == AssetUpdateState.DownloadAssets || CurrentState == AssetUpdateState.DownloadManifest)
                 {
                     // Download indexed files
-                    var downloadList = _downloadTask.Values;
+                    var downloadList = _downloadTasks.Values;
                     var alreadyDownloadSize = downloadList.Sum(i => i.BytesDownloaded);
                     var totalSize = downloadList.Sum(i => i.TotalBytesToReceive);
 
@@ -418,7 +418,7 @@ namespace FennoDor.Core.AssetManagement
             // Both dictionaries are cleared so a second comparison does not collide on URIs from
             // an earlier run.
             _downloadTaskNameDict.Clear();
-            _downloadTask.Clear();
+            _downloadTasks.Clear();
             _state = AssetUpdateState.CompareAssetVersion;
 
             // 判断是否已经存在SavedMD，如果不存在，则按下载的MD更新全部非remote资源
@@ -468,7 +468,7 @@ namespace FennoDor.Core.AssetManagement
 
                     // 将下载资源的任务，交由下载管理器进行
 
-                    foreach (var task in _downloadTask.Values)
+                    foreach (var task in _downloadTasks.Values)
                     {
                         Debug.LogFormat("[UpdateManager] start to download task:{0}", task.TargetURI);
 
@@ -583,7 +583,7 @@ namespace FennoDor.Core.AssetManagement
 
 				// Tasks are handed over only after the full list is built, so DownloadedPercentage
 				// totals cover every file from the start.
-				foreach (var task in _downloadTask.Values)
+				foreach (var task in _downloadTasks.Values)
 				{
 					Debug.LogFormat("[UpdateManager] start to download task:{0}", task.TargetURI);
 
@@ -623,7 +623,7 @@ namespace FennoDor.Core.AssetManagement
 
             // After a failed asset download the saved definition keeps describing the files that
             // are there.
-            if (_downloadTask.Values.Any(task => task.TaskState != DownloadTaskStates.Succeeded))
+            if (_downloadTasks.Values.Any(task => task.TaskState != DownloadTaskStates.Succeeded))
                 yield break;
 
             if(_serverHaveNewVersion)
@@ -711,7 +711,7 @@ namespace FennoDor.Core.AssetManagement
             taskToDownload.TaskFinishedEvent += OnDownloadTaskCompleted;
             // 添加已下载任务
             _downloadTaskNameDict.Add(taskToDownload.SourceURI, assetName);
-            _downloadTask.Add(taskToDownload.SourceURI, taskToDownload);
+            _downloadTasks.Add(taskToDownload.SourceURI, taskToDownload);
         }
 
         private static bool IsInsideFolder(string path, string folder)
